@@ -1,0 +1,6 @@
+namespace ObleNex.IQPhoenix.Utils
+{
+    #region Delegates
+    internal delegate void StartLoggingDelegate();
+    #endregion
+}
