@@ -7,6 +7,7 @@ using log4net;
 using System.Diagnostics;
 using ObleNex.IQPhoenix.Utils;
 using ObleNex.IQPhoenix.Controls;
+using ObleNex.IQPhoenix.Exceptions;
 using System.Threading;
 using System.Net.NetworkInformation;
 

@@ -20,10 +20,10 @@ namespace ObleNex.IQPhoenix
     /// </summary>
     public class CameraDiscovery
     {
-        internal const string IpRegExPattern = @"^([01]?\d\d|2[0-4]\d|25[0-5])\." +
-                                                   @"([01]?\d\d|2[0-4]\d|25[0-5])\." +
-                                                   @"([01]?\d\d|2[0-4]\d|25[0-5])\." +
-                                                   @"([01]?\d\d|2[0-4]\d|25[0-5])$";
+        internal const string IpRegExPattern = @"^([01]?\d\d?|2[0-4]\d|25[0-5])\." +
+                                                   @"([01]?\d\d?|2[0-4]\d|25[0-5])\." +
+                                                   @"([01]?\d\d?|2[0-4]\d|25[0-5])\." +
+                                                   @"([01]?\d\d?|2[0-4]\d|25[0-5])$";
 
         private static UInt64 handleSearch;
         private static object rediscoveryLock = new object();
@@ -432,9 +432,7 @@ namespace ObleNex.IQPhoenix
             } while ((int)(DateTime.Now - firstDiscoveryTime).TotalSeconds < Settings.Default.RediscoverTimeoutSec);
             if (discovered)
             {
-                // WaitSecAfterFoundCam is passed directly to Thread.Sleep, which takes
-                // milliseconds.
-                System.Threading.Thread.Sleep(Settings.Default.WaitSecAfterFoundCam);
+                System.Threading.Thread.Sleep(Settings.Default.WaitSecAfterFoundCam * 1000);
                 GetCameraPropertiesHttp(camera);
             }
             Program.logger.Info("Found camera via HTTP: " + discovered + ". Time taken: " + (DateTime.Now - firstDiscoveryTime).TotalSeconds + " seconds.");

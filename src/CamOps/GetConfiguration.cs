@@ -64,7 +64,7 @@ namespace ObleNex.IQPhoenix.CamOps
                         string rulename = "config write /ram/config.cfg\r";
                         IQDeviceDll.ERROR_CODE errorCode = IQDeviceApi.SendCommand(camera.Handle, rulename);
 
-                        if (errorCode == ERROR_CODE.CODE_SUCCESS)
+                        if (errorCode == ERROR_CODE.SUCCESS)
                         {
                             // Waits a fixed time for the write to finish before looking for the
                             // response.

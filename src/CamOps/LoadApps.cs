@@ -118,7 +118,7 @@ namespace ObleNex.IQPhoenix.CamOps
             foreach (Camera camera in cameras)
             {
                 LoadAppsdelegate fn = new LoadAppsdelegate(LoadingApps);
-                AsynchResultWrapper w = new AsynchResultWrapper(waitEvents[cameras.IndexOf(camera)], (Object)camera);
+                AsynchResultWrapper w = new AsynchResultWrapper(waitEvents[cameras.IndexOf(camera)], camera);
                 fn.BeginInvoke(camera, uploadFile, fileBytes,
                     w.LoadingAppsResult, fn);
                 // Starts are spread one second apart; with 10 cameras the last upload begins about
@@ -153,9 +153,9 @@ namespace ObleNex.IQPhoenix.CamOps
 
             // "Nothing to do" counts as success without a reboot wait, because the camera is not
             // restarting.
-            if ((status == HttpUploadStatus.OK) || (status == HttpUploadStatus.NothingToDo))
+            if ((status == HttpUploadStatus.Complete) || (status == HttpUploadStatus.NothingToDo))
             {
-                if (status == HttpUploadStatus.OK)
+                if (status == HttpUploadStatus.Complete)
                 {
                     Program.logger.Info("Upload completed for " + camera + ". Waiting for camera to reboot.");
                     DateTime startTime = DateTime.Now;

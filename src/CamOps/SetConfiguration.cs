@@ -179,12 +179,12 @@ namespace ObleNex.IQPhoenix.CamOps
                             bool performCheck;
                             // performCheck, read from the response, tells whether some settings
                             // may not have applied. That is reported as a warning, not a failure.
-                            if(r == ERROR_CODE.OK && IQDeviceApi.GetResponse(camera.Handle, 500, "Local_", 15, out performCheck))
+                            if(r == ERROR_CODE.SUCCESS && IQDeviceApi.GetResponse(camera.Handle, 500, "Local_", 15, out performCheck))
                             {
     					        Program.logger.Info(camera.ToString() + ": Send command \"config read\" succeeded. Rebooting camera...");
     					        r = IQDeviceApi.SendCommand(camera.Handle, "init del 0\r");
 
-                                if (r == ERROR_CODE.OK)
+                                if (r == ERROR_CODE.SUCCESS)
                                 {
                                     if(performCheck)
                                         errmsg = "Some settings may not be applicable to the camera. Check the log for details.";

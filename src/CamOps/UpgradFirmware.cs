@@ -138,8 +138,8 @@ namespace ObleNex.IQPhoenix.CamOps {
             Program.logger.Info("Uploading firmwaring for " + camera + ". Url: " + uploadUri);
             HttpUploadStatus res = poster.UploadFileHttpPost(updateFile, uploadUri, "root", camera.AdminPassword, fileBytes);
             // A "nothing to do" reply is counted as success without a reboot wait or rediscovery.
-            if (res == HttpUploadStatus.Success || res == HttpUploadStatus.NothingToDo) {
-				if (res == HttpUploadStatus.Success) {
+            if (res == HttpUploadStatus.Complete || res == HttpUploadStatus.NothingToDo) {
+				if (res == HttpUploadStatus.Complete) {
 					Program.logger.Info("Uploaded completed for " + camera + ". Waiting for camera to reboot.");
 
                     // wait an amount give the camera a chance to reboot before querying

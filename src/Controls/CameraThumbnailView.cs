@@ -5,7 +5,7 @@ using System.Text;
 using System.Threading;
 
 using ObleNex.IQPhoenix.Utils;
-using ObleNex.Properties;
+using ObleNex.IQPhoenix.Properties;
 using Utils;
 
 namespace ObleNex.IQPhoenix.Controls

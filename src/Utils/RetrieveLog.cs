@@ -36,7 +36,7 @@ namespace ObleNex.IQPhoenix.Utils
             if (camera.AttemptLogin())
             {
                 if (IQDeviceApi.SendCommand(camera.Handle, "set log dest mem\r")
-                    != IQDeviceApi.RESULT.IQ_DEVICE_OK)
+                    != ERROR_CODE.SUCCESS)
                     return;
                 // Each command must get a response containing "Local_" before the next is sent.
                 // The 50 and 5 are passed through as given.
@@ -47,7 +47,7 @@ namespace ObleNex.IQPhoenix.Utils
                 foreach (string cmd in settingCommands)
                 {
                     if (IQDeviceApi.SendCommand(camera.Handle, cmd + "\r")
-                                != IQDeviceApi.RESULT.IQ_DEVICE_OK)
+                                != ERROR_CODE.SUCCESS)
                         return;
                     if (!IQDeviceApi.GetResponse(camera.Handle, 50, "Local_",
                                             5))
