@@ -8,8 +8,8 @@
 #   lab.sh net                      creates the namespace afresh (no cameras)
 #   lab.sh start                    net, a fresh camera state from cameras.seed, and the camera
 #                                   simulator running inside the namespace
-#   lab.sh sync <state folder>      gives the namespace exactly the cameras' current addresses
-#                                   (the simulator runs it whenever an address changes)
+#   lab.sh sync <address...>        gives the namespace exactly these camera addresses (the
+#                                   simulator runs it with the cameras' addresses when one changes)
 #   lab.sh run <command...>         runs a command inside the namespace with the lab's settings
 #   lab.sh stop                     stops the simulator and removes the namespace
 set -euo pipefail
@@ -44,11 +44,9 @@ net() {
 }
 
 sync_addresses() {
-    local state=$1 want=() have addr
-    for cam in "$state"/*.cam; do
-        [ -e "$cam" ] || continue
-        addr=$(sed -n 's/^3\.6\.10=//p' "$cam")
-        [ -n "$addr" ] && [ "$addr" != 0.0.0.0 ] && want+=("$addr")
+    local want=() have addr
+    for addr in "$@"; do
+        [ "$addr" != 0.0.0.0 ] && want+=("$addr")
     done
     # Drop the addresses no camera holds any more.
     for dev in iqcam0 lo; do
@@ -81,7 +79,7 @@ case "${1:-}" in
         for _ in $(seq 1 50); do grep -q serving "$RUNDIR/simulator.log" 2>/dev/null && break; sleep 0.2; done
         cat "$RUNDIR/simulator.log"
         ;;
-    sync) sync_addresses "${2:-$STATE}" ;;
+    sync) shift; sync_addresses "$@" ;;
     run) shift; run "$@" ;;
     stop) stop ;;
     *) sed -n '2,16p' "$0"; exit 2 ;;

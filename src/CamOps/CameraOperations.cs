@@ -207,18 +207,26 @@ namespace ObleNex.IQPhoenix.CamOps
             Camera camera = cameras[0];
             string[] values = Ask("Edit Camera", new[] { "Name:" }, new[] { camera.Info.name }, null,
                 v => v[0].Length == 0 ? "Enter a name." : null);
-            if (values != null)
+            if (values == null)
+            {
+                return;
+            }
+            ThreadPool.QueueUserWorkItem(delegate
             {
                 string message;
-                if (RenameCamera(camera, values[0], out message))
+                bool renamed = RenameCamera(camera, values[0], out message);
+                iqmanager.BeginInvoke((MethodInvoker)delegate
                 {
-                    CameraView.RefreshCameraProperties(camera);
-                }
-                else
-                {
-                    MessageBox.Show("Could not rename " + camera + ": " + message, "Edit Camera", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                }
-            }
+                    if (renamed)
+                    {
+                        CameraView.RefreshCameraProperties(camera);
+                    }
+                    else
+                    {
+                        MessageBox.Show("Could not rename " + camera + ": " + message, "Edit Camera", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    }
+                });
+            });
         }
 
         /// <summary>

@@ -52,6 +52,11 @@ namespace ObleNex.IQPhoenix.Utils
                     }
                     Program.logger.Error(hostAndPort + ": get OID " + oids + " refused: " + (int)response.StatusCode + " " + reply);
                 }
+                else
+                {
+                    request.Abort();
+                    Program.logger.Info(hostAndPort + ": no answer to get OID " + oids + ": " + ex.Message);
+                }
                 return null;
             }
         }
@@ -96,19 +101,14 @@ namespace ObleNex.IQPhoenix.Utils
 
         /// <summary>
         /// Sends a configuration file. A reply other than "OK" is handed back in errmsg, also on
-        /// success, as a warning.
+        /// success, where it is a warning.
         /// </summary>
         internal static bool SetConfiguration(string url, string password, byte[] fileBytes, out string errmsg)
         {
             HttpWebRequest request = CreateRequest(url, password, TransferTimeoutMs);
             request.Method = "PUT";
             request.ContentType = "text/plain";
-            bool result = Send(request, fileBytes, out errmsg);
-            if (result && errmsg == "OK")
-            {
-                errmsg = null;
-            }
-            return result;
+            return Send(request, fileBytes, out errmsg);
         }
 
         private static HttpWebRequest CreateRequest(string url, string password, int timeoutMs)
@@ -127,8 +127,8 @@ namespace ObleNex.IQPhoenix.Utils
         }
 
         /// <summary>
-        /// Writes the body and reads the reply text; false with the status and reply, or the
-        /// error, when the camera does not answer 200.
+        /// Writes the body and reads the reply text. True when the camera answers 200, with its
+        /// reply unless that is a plain "OK"; false with the status and reply, or the error.
         /// </summary>
         private static bool Send(HttpWebRequest request, byte[] body, out string message)
         {
@@ -142,6 +142,10 @@ namespace ObleNex.IQPhoenix.Utils
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {
                     message = ReadText(response).Trim();
+                }
+                if (message == "OK")
+                {
+                    message = null;
                 }
                 return true;
             }

@@ -12,7 +12,7 @@ namespace CameraSimulator
     public class CameraState
     {
         /// <summary>The settings a configuration file carries.</summary>
-        public static readonly string[] ConfigOids = { "2.4", "2.11", "3.6.10", "3.6.1", "3.6.2", "4.2", "7.1" };
+        public static readonly string[] ConfigOids = { "2.4", "3.6.10", "2.11", "3.6.1", "3.6.2", "4.2", "7.1" };
 
         /// <summary>OIDs that a set may change; 2.12 restores the factory settings, 2.13 is the password.</summary>
         public static readonly string[] WritableOids = { "2.4", "2.11", "2.12", "2.13", "3.6.1", "3.6.2", "3.6.10", "4.2", "7.1" };

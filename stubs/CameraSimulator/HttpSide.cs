@@ -6,6 +6,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -15,9 +16,9 @@ namespace CameraSimulator
     public class HttpSide
     {
         private readonly Lab lab;
-        private readonly HttpListener listener;
+        private readonly TcpListener listener;
 
-        public HttpSide(Lab lab, HttpListener listener)
+        public HttpSide(Lab lab, TcpListener listener)
         {
             this.lab = lab;
             this.listener = listener;
@@ -30,119 +31,133 @@ namespace CameraSimulator
 
         private void Accept()
         {
-            while (listener.IsListening)
+            while (true)
             {
-                HttpListenerContext context;
+                TcpClient client;
                 try
                 {
-                    context = listener.GetContext();
+                    client = listener.AcceptTcpClient();
                 }
                 catch (Exception)
                 {
                     return;
                 }
-                ThreadPool.QueueUserWorkItem(delegate { Serve(context); });
+                new Thread(() => Serve(client)) { IsBackground = true }.Start();
             }
         }
 
-        private void Serve(HttpListenerContext context)
+        /// <summary>One request per connection, answered with "Connection: close".</summary>
+        private void Serve(TcpClient client)
         {
-            HttpListenerRequest request = context.Request;
-            int status = 200;
-            string reply;
-            byte[] body = null;
-            try
+            using (client)
+            using (NetworkStream stream = client.GetStream())
             {
-                bool ownPort;
-                CameraState camera = lab.Find(request.LocalEndPoint.Address, request.LocalEndPoint.Port, out ownPort);
-                string path = request.Url.AbsolutePath;
-                bool config = path == "/PSIA/System/configurationData";
-                if (camera == null || !(ownPort || config || (path == "/oid" && request.HttpMethod == "POST")))
+                Request request;
+                try
                 {
-                    status = 404;
-                    reply = "Not found";
+                    request = Request.Read(stream, (IPEndPoint)client.Client.LocalEndPoint);
                 }
-                else if (config && request.HttpMethod == "GET")
+                catch (Exception)
                 {
-                    reply = camera.ConfigurationText();
+                    return;
                 }
-                else if (!Authorized(request, camera))
+                if (request == null)
                 {
-                    status = 401;
-                    reply = "Unauthorized";
-                    context.Response.AddHeader("WWW-Authenticate", "Basic realm=\"camera\"");
+                    return;
                 }
-                else if (path == "/oid" && request.HttpMethod == "GET")
+                int status = 200;
+                string reply;
+                byte[] body = null;
+                string contentType = "text/plain";
+                string extraHeader = "";
+                Action afterReply = null;
+                try
                 {
-                    reply = ReadOids(camera, request.Url.Query.TrimStart('?'), out status);
+                    bool ownPort;
+                    CameraState camera = lab.Find(request.Local.Address, request.Local.Port, out ownPort);
+                    string path = request.Path;
+                    bool config = path == "/PSIA/System/configurationData";
+                    if (camera == null || !(ownPort || config || (path == "/oid" && request.Method == "POST")))
+                    {
+                        status = 404;
+                        reply = "Not found";
+                    }
+                    else if (config && request.Method == "GET")
+                    {
+                        reply = camera.ConfigurationText();
+                    }
+                    else if (!Authorized(request, camera))
+                    {
+                        status = 401;
+                        reply = "Unauthorized";
+                        extraHeader = "WWW-Authenticate: Basic realm=\"camera\"\r\n";
+                    }
+                    else if (path == "/oid" && request.Method == "GET")
+                    {
+                        reply = ReadOids(camera, request.Query, out status);
+                    }
+                    else if (path == "/oid" && request.Method == "POST")
+                    {
+                        reply = SetOids(camera, request.Text, out status, out afterReply);
+                    }
+                    else if (config && request.Method == "PUT")
+                    {
+                        string text = request.Text;
+                        List<string> notApplied = lab.Update(camera.Mac, c => c.ApplyConfiguration(text));
+                        reply = notApplied.Count == 0 ? "OK" : "Some settings were not applied: " + string.Join(", ", notApplied);
+                    }
+                    else if ((path == "/reload.cgi" || path == "/accessset.html") && request.Method == "POST")
+                    {
+                        reply = Upload(camera, request, out status);
+                    }
+                    else if (path == "/snapshot.jpg")
+                    {
+                        body = Snapshot(camera);
+                        reply = null;
+                        contentType = "image/jpeg";
+                    }
+                    else
+                    {
+                        status = 404;
+                        reply = "Not found";
+                    }
                 }
-                else if (path == "/oid" && request.HttpMethod == "POST")
+                catch (Exception ex)
                 {
-                    reply = SetOids(camera, ReadBody(request), out status);
+                    status = 500;
+                    reply = "Error: " + ex.Message;
                 }
-                else if (config && request.HttpMethod == "PUT")
-                {
-                    string text = ReadBody(request);
-                    List<string> notApplied = lab.Update(camera.Mac, c => c.ApplyConfiguration(text));
-                    reply = notApplied.Count == 0 ? "OK" : "Some settings were not applied: " + string.Join(", ", notApplied);
-                }
-                else if ((path == "/reload.cgi" || path == "/accessset.html") && request.HttpMethod == "POST")
-                {
-                    reply = Upload(camera, request, out status);
-                }
-                else if (path == "/snapshot.jpg")
-                {
-                    body = Snapshot(camera);
-                    reply = null;
-                    context.Response.ContentType = "image/jpeg";
-                }
-                else
-                {
-                    status = 404;
-                    reply = "Not found";
-                }
-            }
-            catch (Exception ex)
-            {
-                status = 500;
-                reply = "Error: " + ex.Message;
-            }
 
-            try
-            {
-                context.Response.StatusCode = status;
-                if (body == null)
+                try
                 {
-                    context.Response.ContentType = "text/plain";
-                    body = Encoding.UTF8.GetBytes(reply);
+                    body = body ?? Encoding.UTF8.GetBytes(reply);
+                    byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + " " + (status == 200 ? "OK" : "Error") + "\r\n" +
+                        "Content-Type: " + contentType + "\r\nContent-Length: " + body.Length + "\r\n" + extraHeader +
+                        "Connection: close\r\n\r\n");
+                    stream.Write(head, 0, head.Length);
+                    stream.Write(body, 0, body.Length);
+                    stream.Flush();
                 }
-                context.Response.ContentLength64 = body.Length;
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            }
-            catch (Exception)
-            {
-                // The client went away.
+                catch (Exception)
+                {
+                    // The client went away.
+                }
+                if (afterReply != null)
+                {
+                    afterReply();
+                }
             }
         }
 
-        private static bool Authorized(HttpListenerRequest request, CameraState camera)
+        private static bool Authorized(Request request, CameraState camera)
         {
-            string header = request.Headers["Authorization"] ?? "";
+            string header = request.Header("Authorization");
             if (!header.StartsWith("Basic "))
             {
                 return false;
             }
             string credentials = Encoding.ASCII.GetString(Convert.FromBase64String(header.Substring(6)));
             return credentials == "root:" + camera.Password;
-        }
-
-        private static string ReadBody(HttpListenerRequest request)
-        {
-            using (StreamReader reader = new StreamReader(request.InputStream, Encoding.UTF8))
-            {
-                return reader.ReadToEnd();
-            }
         }
 
         private static string ReadOids(CameraState camera, string query, out int status)
@@ -162,9 +177,13 @@ namespace CameraSimulator
             return string.Concat(oids.Select(o => o + "=" + camera.ReadOid(o) + "\r\n"));
         }
 
-        /// <summary>All items are checked before any is set, so a refused query changes nothing.</summary>
-        private string SetOids(CameraState camera, string query, out int status)
+        /// <summary>
+        /// All items are checked before any is set, so a refused query changes nothing. A query
+        /// that reboots the camera takes effect once the camera has answered.
+        /// </summary>
+        private string SetOids(CameraState camera, string query, out int status, out Action afterReply)
         {
+            afterReply = null;
             List<Match> items = new List<Match>();
             foreach (string item in query.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
             {
@@ -177,7 +196,7 @@ namespace CameraSimulator
                 items.Add(m);
             }
             status = 200;
-            lab.Update(camera.Mac, c =>
+            Action apply = () => lab.Update(camera.Mac, c =>
             {
                 foreach (Match m in items)
                 {
@@ -209,10 +228,18 @@ namespace CameraSimulator
                 }
                 return true;
             });
+            if (items.Any(m => m.Groups[1].Value.EndsWith("R")))
+            {
+                afterReply = apply;
+            }
+            else
+            {
+                apply();
+            }
             return "OK";
         }
 
-        private string Upload(CameraState camera, HttpListenerRequest request, out int status)
+        private string Upload(CameraState camera, Request request, out int status)
         {
             string fileName;
             byte[] content;
@@ -252,18 +279,16 @@ namespace CameraSimulator
         }
 
         /// <summary>Takes the first file part of a multipart/form-data body.</summary>
-        private static bool ReadFilePart(HttpListenerRequest request, out string fileName, out byte[] content)
+        private static bool ReadFilePart(Request request, out string fileName, out byte[] content)
         {
             fileName = null;
             content = null;
-            Match boundary = Regex.Match(request.ContentType ?? "", "boundary=\"?([^\";]+)\"?");
+            Match boundary = Regex.Match(request.Header("Content-Type"), "boundary=\"?([^\";]+)\"?");
             if (!boundary.Success)
             {
                 return false;
             }
-            MemoryStream all = new MemoryStream();
-            request.InputStream.CopyTo(all);
-            byte[] data = all.ToArray();
+            byte[] data = request.Body;
             string text = Encoding.GetEncoding("ISO-8859-1").GetString(data);
             string marker = "--" + boundary.Groups[1].Value;
             int start = text.IndexOf(marker, StringComparison.Ordinal);
@@ -299,6 +324,80 @@ namespace CameraSimulator
                 picture.Save(jpeg, ImageFormat.Jpeg);
                 return jpeg.ToArray();
             }
+        }
+    }
+
+    /// <summary>An HTTP request as read from the connection.</summary>
+    public class Request
+    {
+        private readonly Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        public string Method { get; private set; }
+        public string Path { get; private set; }
+        public string Query { get; private set; }
+        public byte[] Body { get; private set; }
+        public IPEndPoint Local { get; private set; }
+        public string Text { get { return Encoding.UTF8.GetString(Body); } }
+
+        public string Header(string name)
+        {
+            string value;
+            return headers.TryGetValue(name, out value) ? value : "";
+        }
+
+        public static Request Read(Stream stream, IPEndPoint local)
+        {
+            Request request = new Request { Local = local };
+            string line = ReadLine(stream);
+            string[] parts = line == null ? new string[0] : line.Split(' ');
+            if (parts.Length < 2)
+            {
+                return null;
+            }
+            request.Method = parts[0];
+            int q = parts[1].IndexOf('?');
+            request.Path = q < 0 ? parts[1] : parts[1].Substring(0, q);
+            request.Query = q < 0 ? "" : parts[1].Substring(q + 1);
+            while (!string.IsNullOrEmpty(line = ReadLine(stream)))
+            {
+                int colon = line.IndexOf(':');
+                if (colon > 0)
+                {
+                    request.headers[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
+                }
+            }
+            if (request.Header("Expect").Equals("100-continue", StringComparison.OrdinalIgnoreCase))
+            {
+                byte[] proceed = Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n");
+                stream.Write(proceed, 0, proceed.Length);
+            }
+            int length;
+            int.TryParse(request.Header("Content-Length"), out length);
+            request.Body = new byte[length];
+            for (int read = 0; read < length;)
+            {
+                int n = stream.Read(request.Body, read, length - read);
+                if (n <= 0)
+                {
+                    return null;
+                }
+                read += n;
+            }
+            return request;
+        }
+
+        private static string ReadLine(Stream stream)
+        {
+            StringBuilder line = new StringBuilder();
+            int b;
+            while ((b = stream.ReadByte()) >= 0 && b != '\n')
+            {
+                if (b != '\r')
+                {
+                    line.Append((char)b);
+                }
+            }
+            return b < 0 && line.Length == 0 ? null : line.ToString();
         }
     }
 }

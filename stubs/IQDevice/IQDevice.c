@@ -87,7 +87,7 @@ static int foundCount;
 static Session sessions[MAX_SESSIONS];
 
 /* The settings a configuration file carries; the rest of a camera's state is read-only. */
-static const char *configOids[] = { "2.4", "2.11", "3.6.10", "3.6.1", "3.6.2", "4.2", "7.1", NULL };
+static const char *configOids[] = { "2.4", "3.6.10", "2.11", "3.6.1", "3.6.2", "4.2", "7.1", NULL };
 
 static const char *stateDir(void)
 {

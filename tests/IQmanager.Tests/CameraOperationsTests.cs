@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ObleNex.IQPhoenix;
+using ObleNex.IQPhoenix.CamOps;
+using ObleNex.IQPhoenix.Controls;
+using Xunit;
+
+namespace IQmanager.Tests
+{
+    [Collection("lab")]
+    public class CameraOperationsTests
+    {
+        private readonly LabFixture lab;
+
+        public CameraOperationsTests(LabFixture lab)
+        {
+            this.lab = lab;
+            lab.Reseed();
+        }
+
+        private static CameraOperations Operations(ObleNex.IQPhoenix.IQmanager form)
+        {
+            return (CameraOperations)typeof(ObleNex.IQPhoenix.IQmanager).GetField("camOperations",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
+        }
+
+        private static long Boot(LabFixture lab, string mac)
+        {
+            return long.Parse(lab.Camera(mac).Get("boot"));
+        }
+
+        [Fact]
+        public void RebootResetsEveryCameraWithAddressAndPassword()
+        {
+            using (var form = LabFixture.MainForm())
+            {
+                var gate = LabFixture.Discover("10.78.0.21:80");
+                var lobby = LabFixture.Discover("10.77.0.11:80");
+                var unknown = LabFixture.Discover("10.78.0.22:80");
+                unknown.AdminPassword = null;
+                long[] before = { Boot(lab, "00-50-1A-08-12-04"), Boot(lab, "00-50-1A-07-11-01"), Boot(lab, "00-50-1A-08-11-05") };
+                System.Threading.Thread.Sleep(1100);
+
+                Operations(form).ResetCameras(new List<Camera> { gate, lobby, unknown }, false);
+
+                Assert.True(LabFixture.Pump(() => LabFixture.StatusText(form).Contains("completed")));
+                Assert.Equal("Reboot completed. 2 succeeded, 0 failed, 1 skipped", LabFixture.StatusText(form));
+                Assert.True(Boot(lab, "00-50-1A-08-12-04") > before[0]);
+                Assert.True(Boot(lab, "00-50-1A-07-11-01") > before[1]);
+                Assert.Equal(before[2], Boot(lab, "00-50-1A-08-11-05"));
+            }
+        }
+
+        [Fact]
+        public void FactoryDefaultReportsTheFailingCameraAndResetsTheOthers()
+        {
+            using (var form = LabFixture.MainForm())
+            {
+                var gate = LabFixture.Discover("10.78.0.21:80");
+                var parking = LabFixture.Discover("10.77.0.12:80", "secret");
+                var dock = LabFixture.Discover("10.78.0.22:80");
+                dock.AdminPassword = "wrong";
+                CameraOperations.RenameCamera(gate, "Renamed", out _);
+                CameraOperations.RenameCamera(parking, "Renamed", out _);
+
+                Operations(form).ResetCameras(new List<Camera> { gate, parking, dock }, true);
+
+                Assert.True(LabFixture.Pump(() => LabFixture.StatusText(form).Contains("completed")));
+                Assert.Equal("Factory default completed. 2 succeeded, 1 failed, 0 skipped", LabFixture.StatusText(form));
+                Assert.Equal("IQ812", lab.Camera("00-50-1A-08-12-04").Get("2.4"));
+                Assert.Equal("IQ712", lab.Camera("00-50-1A-07-12-02").Get("2.4"));
+                LabFixture.CloseMessageBoxes(true);
+            }
+        }
+
+        [Fact]
+        public void EditCameraRenamesItOnTheCamera()
+        {
+            var gate = LabFixture.Discover("10.78.0.21:80");
+            Assert.True(CameraOperations.RenameCamera(gate, "Front gate", out _));
+            Assert.Equal("Front gate", gate.Info.name);
+            Assert.Equal("Front gate", LabFixture.Discover("10.78.0.21:80").Info.name);
+            gate.AdminPassword = "wrong";
+            Assert.False(CameraOperations.RenameCamera(gate, "Other", out string message));
+            Assert.Equal("Front gate", gate.Info.name);
+            Assert.StartsWith("401", message);
+        }
+
+        [Fact]
+        public void RefreshUpdatesCamerasAndReportsTheMissingOnes()
+        {
+            var local = CameraDiscovery.DiscoverLocalCameras();
+            var lobby = local.Single(c => c.Info.name == "Lobby");
+            var gate = LabFixture.Discover("10.78.0.21:80");
+            var dock = LabFixture.Discover("10.78.0.22:80");
+            bool dockMissing = false;
+            dock.AddNotifyMissingCallback(c => dockMissing = true);
+            CameraOperations.RenameCamera(LabFixture.Discover("10.77.0.11:80"), "Hall", out _);
+            CameraOperations.RenameCamera(LabFixture.Discover("10.78.0.21:80"), "Yard", out _);
+            dock.Info.ipAddr = Utils.Util.IPStrToNetwordOrderUint("10.78.0.99");
+
+            CameraOperations.RefreshCameras(new List<Camera> { lobby, gate, dock });
+
+            Assert.Equal("Hall", lobby.Info.name);
+            Assert.Equal("Yard", gate.Info.name);
+            Assert.False(gate.IsMissing);
+            Assert.True(dock.IsMissing);
+            Assert.True(dockMissing);
+        }
+
+        [Fact]
+        public void PingNamesTheCamerasThatAnswered()
+        {
+            var gate = LabFixture.Discover("10.78.0.21:80");
+            var gone = LabFixture.Discover("10.78.0.22:80");
+            gone.Info.ipAddr = Utils.Util.IPStrToNetwordOrderUint("10.78.0.99");
+            string report = CameraOperations.PingReport(new List<Camera> { gate, gone });
+            Assert.Equal("Answered:" + Environment.NewLine + gate + " 10.78.0.21" + Environment.NewLine +
+                "Did not answer:" + Environment.NewLine + gone + " 10.78.0.99", report);
+        }
+
+        [Fact]
+        public void AssignIpOverHttpMovesTheCamera()
+        {
+            var view = new RecordingView();
+            var dock = LabFixture.Discover("10.78.0.22:80");
+            new AssignIPAddress(new List<Camera> { dock }, view, false, "10.78.0.40", "255.255.255.0", "10.78.0.1", "").AssignIpAddress();
+            Assert.True(LabFixture.Pump(() => view.Status.Contains("completed"), 90000));
+            Assert.Equal("Assign IP completed. 1 succeeded, 0 failed, 0 skipped", view.Status);
+            Assert.Equal("10.78.0.40", lab.Camera("00-50-1A-08-11-05").Ip);
+            Assert.Equal("10.78.0.40", dock.IpAddressStr);
+            Assert.NotNull(LabFixture.Discover("10.78.0.40:80"));
+        }
+
+    }
+}

@@ -1,0 +1,127 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using CameraSimulator;
+using ObleNex.IQPhoenix;
+using ObleNex.IQPhoenix.Properties;
+using Xunit;
+
+namespace IQmanager.Tests
+{
+    /// <summary>
+    /// The stand-in cameras of stubs/cameras.seed, served by the camera simulator that test.sh
+    /// starts in the lab namespace the tests run in; IQLAB_STATE names the state folder it and
+    /// the IQDevice stand-in share.
+    /// </summary>
+    public sealed class LabFixture : IDisposable
+    {
+        public static readonly string Root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(LabFixture).Assembly.Location), "..", ".."));
+        public static readonly string State = Environment.GetEnvironmentVariable("IQLAB_STATE");
+
+        public LabFixture()
+        {
+            // The tests run many operations one after another in one process, each of which
+            // blocks pool threads while it waits for its cameras.
+            ThreadPool.SetMinThreads(32, 32);
+            // A synchronous request made on a thread whose synchronization context posts to a
+            // window does not complete under Mono; the program makes its requests on pool threads.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            // A camera here is back at once, so the waits sized for real cameras are lowered.
+            Settings.Default.ReloadWaitSec = 0;
+            Settings.Default.WaitSecAfterFoundCam = 0;
+            Settings.Default.RediscoverTimeoutSec = 10;
+        }
+
+        /// <summary>
+        /// A fresh camera state; the simulator takes it up within its poll interval and gives
+        /// the namespace the cameras' addresses again.
+        /// </summary>
+        public void Reseed()
+        {
+            CloseMessageBoxes();
+            Lab.Seed(Path.Combine(Root, "stubs", "cameras.seed"), State);
+            Thread.Sleep(1500);
+        }
+
+        public CameraState Camera(string mac)
+        {
+            return CameraState.Load(Path.Combine(State, mac + ".cam"));
+        }
+
+        public void Dispose()
+        {
+        }
+
+        /// <summary>
+        /// Runs the UI thread's messages until the condition holds, as the program's message loop
+        /// would while worker threads hand results to the UI.
+        /// </summary>
+        public static bool Pump(Func<bool> until, int timeoutMs = 20000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
+            while (!until())
+            {
+                if (DateTime.Now > end)
+                {
+                    return false;
+                }
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return true;
+        }
+
+        /// <summary>The main form as SingleInstanceApplication creates it, with its window.</summary>
+        public static ObleNex.IQPhoenix.IQmanager MainForm()
+        {
+            ObleNex.IQPhoenix.IQmanager form = new ObleNex.IQPhoenix.IQmanager();
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        /// <summary>
+        /// Closes the result boxes that an operation with failures shows, waiting for the one
+        /// that is expected.
+        /// </summary>
+        public static void CloseMessageBoxes(bool expectOne = false)
+        {
+            Func<Form[]> boxes = () => Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToArray();
+            if (expectOne)
+            {
+                Pump(() => boxes().Length > 0, 10000);
+            }
+            foreach (Form box in boxes())
+            {
+                box.BeginInvoke((MethodInvoker)box.Close);
+            }
+            Pump(() => boxes().Length == 0, 10000);
+        }
+
+        public static string StatusText(ObleNex.IQPhoenix.IQmanager form)
+        {
+            return form.StatusStrip.Items[0].Text;
+        }
+
+        public static Camera Discover(string hostAndPort, string password = "system")
+        {
+            return Off(() => CameraDiscovery.DiscoverCameraHttp(hostAndPort, password));
+        }
+
+        /// <summary>
+        /// Runs a call that talks to the cameras on a pool thread, as the program does: a
+        /// synchronous request made on a thread that owns windows does not complete under Mono.
+        /// </summary>
+        public static T Off<T>(Func<T> call)
+        {
+            return System.Threading.Tasks.Task.Run(call).Result;
+        }
+    }
+
+    [CollectionDefinition("lab")]
+    public class LabCollection : ICollectionFixture<LabFixture>
+    {
+    }
+}
