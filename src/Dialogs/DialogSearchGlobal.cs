@@ -100,7 +100,7 @@ namespace ObleNex.IQPhoenix.Dialogs
             this.lblPassword.Location = new Point(12, 105);
             this.lblPassword.Size = new Size(130, 20);
             this.lblPassword.Name = "lblPassword";
-            this.lblPassword.Text = "Management password:";
+            this.lblPassword.Text = "Password:";
             // 
             // txtPassword
             // 
