@@ -25,29 +25,12 @@ namespace CameraSimulator
         {
             listener = new TcpListener(IPAddress.Any, 21);
             listener.Start();
-            new Thread(Accept) { IsBackground = true }.Start();
+            Lab.AcceptOn(listener, Serve);
         }
 
         public void Stop()
         {
             listener.Stop();
-        }
-
-        private void Accept()
-        {
-            while (true)
-            {
-                TcpClient client;
-                try
-                {
-                    client = listener.AcceptTcpClient();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                new Thread(() => Serve(client)) { IsBackground = true }.Start();
-            }
         }
 
         private void Serve(TcpClient client)

@@ -26,24 +26,7 @@ namespace CameraSimulator
 
         public void Start()
         {
-            new Thread(Accept) { IsBackground = true }.Start();
-        }
-
-        private void Accept()
-        {
-            while (true)
-            {
-                TcpClient client;
-                try
-                {
-                    client = listener.AcceptTcpClient();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                new Thread(() => Serve(client)) { IsBackground = true }.Start();
-            }
+            Lab.AcceptOn(listener, Serve);
         }
 
         /// <summary>One request per connection, answered with "Connection: close".</summary>
