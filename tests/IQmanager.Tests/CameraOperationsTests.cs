@@ -121,6 +121,19 @@ namespace IQmanager.Tests
         }
 
         [Fact]
+        public void AssignDhcpByMacGivesACameraWithoutAddressOneFromThePool()
+        {
+            var view = new RecordingView();
+            var yard = CameraDiscovery.DiscoverLocalCameras().Single(c => c.Info.name == "Yard");
+            yard.AdminPassword = "system";
+            new AssignIPAddress(new List<Camera> { yard }, view, true, "", "", "", "").AssignIpAddress();
+            Assert.True(LabFixture.Pump(() => view.Status.Contains("completed"), 90000));
+            Assert.Equal("Assign IP completed. 1 succeeded, 0 failed, 0 skipped", view.Status);
+            Assert.Equal("10.77.0.200", yard.IpAddressStr);
+            Assert.Equal("enabled", lab.Camera("00-50-1A-07-11-06").Get("4.2"));
+        }
+
+        [Fact]
         public void AssignIpOverHttpMovesTheCamera()
         {
             var view = new RecordingView();

@@ -22,10 +22,10 @@ namespace IQmanager.Tests
         public void LocalDiscoveryReturnsTheCamerasOfTheLocalSegment()
         {
             var cameras = CameraDiscovery.DiscoverLocalCameras();
-            Assert.Equal(new[] { "Lobby", "Parking", "Warehouse" }, cameras.Select(c => c.Info.name));
-            Assert.Equal(new[] { "10.77.0.11", "10.77.0.12", "10.77.0.13" }, cameras.Select(c => c.IpAddressStr));
-            Assert.Equal(new[] { 80, 80, 8080 }, cameras.Select(c => c.Info.httpPort));
-            Assert.Equal(new[] { true, true, false }, cameras.Select(c => c.IsGsauce));
+            Assert.Equal(new[] { "Lobby", "Parking", "Warehouse", "Yard" }, cameras.Select(c => c.Info.name));
+            Assert.Equal(new[] { "10.77.0.11", "10.77.0.12", "10.77.0.13", "0.0.0.0" }, cameras.Select(c => c.IpAddressStr));
+            Assert.Equal(new[] { 80, 80, 8080, 80 }, cameras.Select(c => c.Info.httpPort));
+            Assert.Equal(new[] { true, true, false, true }, cameras.Select(c => c.IsGsauce));
             Assert.All(cameras, c => Assert.True(c.IsLocal));
         }
 
