@@ -29,7 +29,10 @@ namespace CameraSimulator
             Lab.AcceptOn(listener, Serve);
         }
 
-        /// <summary>One request per connection, answered with "Connection: close".</summary>
+        /// <summary>
+        /// One request per connection, answered with "Connection: close"; a change that reboots
+        /// the camera is made once the connection is closed.
+        /// </summary>
         private void Serve(TcpClient client)
         {
             using (client)
@@ -125,6 +128,7 @@ namespace CameraSimulator
                 {
                     // The client went away.
                 }
+                client.Close();
                 if (afterReply != null)
                 {
                     afterReply();
