@@ -36,13 +36,37 @@ namespace IQmanager.Tests
 
         /// <summary>
         /// A fresh camera state; the simulator takes it up within its poll interval and gives
-        /// the namespace the cameras' addresses again.
+        /// the namespace the cameras' addresses again, which is waited for.
         /// </summary>
         public void Reseed()
         {
             CloseMessageBoxes();
             Lab.Seed(Path.Combine(Root, "stubs", "cameras.seed"), State);
-            Thread.Sleep(1500);
+            Thread.Sleep(500);
+            DateTime end = DateTime.Now.AddSeconds(10);
+            foreach (string file in Directory.GetFiles(State, "*.cam"))
+            {
+                CameraState camera = CameraState.Load(file);
+                while (camera.Ip != "0.0.0.0" && !Answers(camera) && DateTime.Now < end)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+        }
+
+        private static bool Answers(CameraState camera)
+        {
+            using (var client = new System.Net.Sockets.TcpClient())
+            {
+                try
+                {
+                    return client.ConnectAsync(camera.Ip, camera.Port).Wait(300);
+                }
+                catch (AggregateException)
+                {
+                    return false;
+                }
+            }
         }
 
         public CameraState Camera(string mac)
