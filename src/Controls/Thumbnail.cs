@@ -2,10 +2,10 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Net;
-using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using ObleNex.IQPhoenix.Properties;
+using ObleNex.IQPhoenix.Utils;
 
 namespace ObleNex.IQPhoenix.Controls
 {
@@ -163,12 +163,8 @@ namespace ObleNex.IQPhoenix.Controls
             Image image = null;
             try
             {
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://" + camera.IpAddressStr + ":" + camera.Info.httpPort + ImagePath);
-                request.Proxy = null;
-                request.Timeout = FetchTimeoutMs;
-                request.ReadWriteTimeout = FetchTimeoutMs;
-                request.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(
-                    Encoding.ASCII.GetBytes("root:" + (string.IsNullOrEmpty(camera.AdminPassword) ? "system" : camera.AdminPassword)));
+                HttpWebRequest request = HttpClient.CreateRequest("http://" + camera.IpAddressStr + ":" + camera.Info.httpPort + ImagePath,
+                    string.IsNullOrEmpty(camera.AdminPassword) ? "system" : camera.AdminPassword, FetchTimeoutMs);
                 using (WebResponse response = request.GetResponse())
                 using (Stream body = response.GetResponseStream())
                 {

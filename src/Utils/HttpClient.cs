@@ -111,7 +111,10 @@ namespace ObleNex.IQPhoenix.Utils
             return Send(request, fileBytes, out errmsg);
         }
 
-        private static HttpWebRequest CreateRequest(string url, string password, int timeoutMs)
+        /// <summary>
+        /// A request to a camera, logged in as root when a password is given.
+        /// </summary>
+        internal static HttpWebRequest CreateRequest(string url, string password, int timeoutMs)
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Proxy = null;
