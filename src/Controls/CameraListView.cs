@@ -880,7 +880,7 @@ namespace ObleNex.IQPhoenix.Controls
 
             // Keeps rows for cameras still in the result and drops everything else, so cameras
             // already listed are not re-added below.
-            foreach (CameraListViewItem item in this.Items)
+            foreach (CameraListViewItem item in new System.Collections.ArrayList(this.Items))
             {
                 if (item is CameraGrouplistViewItem)
                 {

@@ -32,6 +32,8 @@ namespace IQmanager.Tests
             Settings.Default.ReloadWaitSec = 0;
             Settings.Default.WaitSecAfterFoundCam = 0;
             Settings.Default.RediscoverTimeoutSec = 10;
+            // The main form reads and writes Cameras.xml in the working folder.
+            Directory.SetCurrentDirectory(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName);
         }
 
         /// <summary>
@@ -100,6 +102,7 @@ namespace IQmanager.Tests
         /// <summary>The main form as SingleInstanceApplication creates it, with its window.</summary>
         public static ObleNex.IQPhoenix.IQmanager MainForm()
         {
+            File.Delete("Cameras.xml");
             ObleNex.IQPhoenix.IQmanager form = new ObleNex.IQPhoenix.IQmanager();
             form.Show();
             Application.DoEvents();
@@ -122,6 +125,31 @@ namespace IQmanager.Tests
                 box.BeginInvoke((MethodInvoker)box.Close);
             }
             Pump(() => boxes().Length == 0, 10000);
+        }
+
+        /// <summary>
+        /// Runs the call while a timer of the UI thread hands each modal window it opens to
+        /// answer, which fills it in and closes it as a user would.
+        /// </summary>
+        public static void Answering(Action<Form> answer, Action call)
+        {
+            using (var timer = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                timer.Tick += (sender, e) => Array.ForEach(Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray(), answer);
+                timer.Start();
+                call();
+            }
+        }
+
+        public static void Click(Form window, string button)
+        {
+            window.Controls.OfType<Button>().First(b => b.Text == button).PerformClick();
+        }
+
+        /// <summary>A control or part of the program that it keeps in a private field.</summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
         }
 
         public static string StatusText(ObleNex.IQPhoenix.IQmanager form)

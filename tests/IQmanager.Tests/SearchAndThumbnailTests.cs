@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using ObleNex.IQPhoenix;
 using ObleNex.IQPhoenix.Controls;
 using ObleNex.IQPhoenix.Dialogs;
@@ -47,6 +48,22 @@ namespace IQmanager.Tests
 
                 Assert.True(LabFixture.Pump(() => found != null));
                 Assert.Equal(8080, found.Single().Info.httpPort);
+            }
+        }
+
+        [Fact]
+        public void FindLeavesOnlyTheMatchingCamerasInTheList()
+        {
+            using (var form = LabFixture.MainForm())
+            {
+                // Lobby and Parking, one after the other, do not match.
+                form.treeviewCameras.PlaceCameras(new List<Camera> { LabFixture.Discover("10.77.0.11:80"),
+                    LabFixture.Discover("10.77.0.12:80", "secret"), LabFixture.Discover("10.78.0.21:80") }, false, false);
+                LabFixture.Field<ToolStripTextBox>(form, "toolStripFindText").Text = "IQ81";
+
+                LabFixture.Field<ToolStripMenuItem>(form, "findToolStripMenuItem").PerformClick();
+
+                Assert.Equal(new[] { "Gate" }, form.listViewCamDetails.Items.Cast<ListViewItem>().Select(row => row.Text));
             }
         }
 
