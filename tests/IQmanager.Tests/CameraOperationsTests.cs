@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using ObleNex.IQPhoenix;
 using ObleNex.IQPhoenix.CamOps;
 using ObleNex.IQPhoenix.Controls;
@@ -21,8 +23,7 @@ namespace IQmanager.Tests
 
         private static CameraOperations Operations(ObleNex.IQPhoenix.IQmanager form)
         {
-            return (CameraOperations)typeof(ObleNex.IQPhoenix.IQmanager).GetField("camOperations",
-                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
+            return LabFixture.Field<CameraOperations>(form, "camOperations");
         }
 
         private static long Boot(LabFixture lab, string mac)
@@ -146,5 +147,69 @@ namespace IQmanager.Tests
             Assert.NotNull(LabFixture.Discover("10.78.0.40:80"));
         }
 
+        [Fact]
+        public void ChangePasswordLeavesTheCameraOnlyTheNewOne()
+        {
+            using (var form = LabFixture.MainForm())
+            {
+                var gate = LabFixture.Discover("10.78.0.21:80");
+                LabFixture.Answering(dialog =>
+                {
+                    dialog.Controls["textBox0"].Text = dialog.Controls["textBox1"].Text = "n3w";
+                    LabFixture.Click(dialog, "OK");
+                }, () => Operations(form).ChangePassword(new List<Camera> { gate }));
+
+                Assert.True(LabFixture.Pump(() => LabFixture.StatusText(form).Contains("completed")));
+                Assert.Equal("Change password completed. 1 succeeded, 0 failed, 0 skipped", LabFixture.StatusText(form));
+                Assert.Equal("n3w", gate.AdminPassword);
+                Assert.NotNull(LabFixture.Discover("10.78.0.21:80", "n3w"));
+                Assert.Null(LabFixture.Discover("10.78.0.21:80", "system"));
+            }
+        }
+
+        [Fact]
+        public void LoadApplicationUploadsTheChosenPackage()
+        {
+            using (var form = LabFixture.MainForm())
+            {
+                var gate = LabFixture.Discover("10.78.0.21:80");
+                string package = Path.Combine(Path.GetTempPath(), "motion.iqa");
+                File.WriteAllText(package, "application");
+                LabFixture.Answering(dialog =>
+                {
+                    dialog.Controls.OfType<ComboBox>().ElementAt(1).Text = package;
+                    LabFixture.Click(dialog, "Open");
+                }, () => Operations(form).LoadApplication(new List<Camera> { gate }));
+
+                Assert.True(LabFixture.Pump(() => LabFixture.StatusText(form).Contains("completed"), 60000));
+                Assert.Equal("Load application completed. 1 succeeded, 0 failed, 0 skipped", LabFixture.StatusText(form));
+                Assert.Equal("motion", lab.Camera("00-50-1A-08-12-04").Get("apps"));
+            }
+        }
+
+        [Fact]
+        public void SendCommandShowsTheReplyOfTheCamera()
+        {
+            using (var form = LabFixture.MainForm())
+            {
+                var lobby = CameraDiscovery.DiscoverLocalCameras().Single(c => c.Info.name == "Lobby");
+                lobby.AdminPassword = "system";
+                string replies = null;
+                LabFixture.Answering(dialog =>
+                {
+                    foreach (string command in new[] { "set log level debug", "format flash" })
+                    {
+                        dialog.Controls["txtCommand"].Text = command;
+                        LabFixture.Click(dialog, "Send");
+                    }
+                    replies = dialog.Controls["txtResponse"].Text;
+                    LabFixture.Click(dialog, "Close");
+                }, () => Operations(form).SendCommand(new List<Camera> { lobby }));
+
+                Assert.Contains("> set log level debug" + Environment.NewLine + "OK" + Environment.NewLine, replies);
+                Assert.Contains("> format flash" + Environment.NewLine + "%Error: unknown command \"format flash\"", replies);
+                Assert.Equal("debug", lab.Camera("00-50-1A-07-11-01").Get("log.level"));
+            }
+        }
     }
 }

@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using ObleNex.IQPhoenix;
 using ObleNex.IQPhoenix.Controls;
 using Xunit;
 
@@ -9,6 +11,11 @@ namespace IQmanager.Tests
     [Collection("lab")]
     public class MainFormTests
     {
+        public MainFormTests(LabFixture lab)
+        {
+            lab.Reseed();
+        }
+
         [Fact]
         public void MainFormShowsTheRootFolders()
         {
@@ -18,6 +25,51 @@ namespace IQmanager.Tests
                 Assert.Equal(new[] { "All Cameras", "Local", "Global", "New", "Missing", "Families", "Groups" }, roots);
                 Assert.Equal("Name", form.listViewCamDetails.Columns[0].Text);
             }
+        }
+
+        [Fact]
+        public void GroupTakesItsLabelAndThePastedCamerasThenIsDeleted()
+        {
+            using (var form = LabFixture.MainForm())
+            {
+                var tree = form.treeviewCameras;
+                var list = form.listViewCamDetails;
+                tree.PlaceCameras(new List<Camera> { LabFixture.Discover("10.78.0.21:80"), LabFixture.Discover("10.78.0.22:80") }, false, false);
+                tree.SelectedNode = tree.treenodeAll;
+                form.OnAfterTreeNodeSelect(tree.treenodeAll);
+                foreach (ListViewItem row in list.Items)
+                {
+                    row.Selected = true;
+                }
+                list.OnCopyClick(null, EventArgs.Empty);
+                var menu = (GroupContextMenu)tree.treenodeGroups.ContextMenuStrip;
+                RightClick(tree, tree.treenodeGroups);
+                menu.Items["toolStripMenuNewGroup"].PerformClick();
+                var group = (CameraTreeNodeGroup)tree.treenodeGroups.Nodes[0];
+
+                string refusal = null;
+                tree.Controls.OfType<TextBox>().Single().Text = "";
+                LabFixture.Answering(box => { refusal = box.Text; LabFixture.Click(box, "OK"); }, () => group.EndEdit(false));
+                Assert.NotNull(refusal);
+                Assert.True(group.IsEditing);
+                tree.Controls.OfType<TextBox>().Single().Text = "Site";
+                group.EndEdit(false);
+                Assert.Equal("Site", group.Name);
+
+                RightClick(tree, group);
+                menu.Items["toolStripMenuPaste"].PerformClick();
+                Assert.Equal(new[] { "Dock", "Gate" }, list.Items.Cast<ListViewItem>().Select(row => row.Text).OrderBy(name => name));
+
+                RightClick(tree, group);
+                LabFixture.Answering(box => LabFixture.Click(box, "Yes"), () => menu.Items["toolStripMenuDelete"].PerformClick());
+                Assert.Empty(tree.treenodeGroups.Nodes);
+            }
+        }
+
+        private static void RightClick(TreeView tree, TreeNode node)
+        {
+            typeof(TreeView).GetMethod("OnNodeMouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(node, MouseButtons.Right, 1, 0, 0) });
         }
 
         [Fact]
