@@ -79,9 +79,9 @@ namespace ObleNex.IQPhoenix.CamOps
         {
             Program.logger.Info(camera + ": assigning static IP " + global::Utils.Util.GetIPStringFromNetworkOrder(newIP));
 
-            // Both values are network order. An unchanged address returns success without
-            // reporting a result.
-            if (camera.Info.ipAddr == newIP)
+            // Both values are network order. An unchanged address with no port to change returns
+            // success without reporting a result.
+            if (camera.Info.ipAddr == newIP && !((newPort > 0) && (newPort != camera.Info.httpPort)))
             {
                 Program.logger.Info(camera + " already has the designated IP");
                 return true;
@@ -344,7 +344,7 @@ namespace ObleNex.IQPhoenix.CamOps
                 }
             }
 
-            WaitHandle.WaitAll(events);
+            WaitForAll(events);
         }
 
         /// <summary>
@@ -369,6 +369,7 @@ namespace ObleNex.IQPhoenix.CamOps
             { 
                 //don't care, not taken
             }
+            pingSender.Dispose();
             
             return ((reply != null) && (reply.Status == IPStatus.Success));
         }

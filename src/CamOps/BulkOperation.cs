@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Windows.Forms;
 using ObleNex.IQPhoenix.Controls;
 
@@ -53,6 +55,36 @@ namespace ObleNex.IQPhoenix.CamOps
             lock (warningList)
             {
                 warningList.Add(camDisplayString);
+            }
+        }
+
+        /// <summary>
+        /// Waits for the event of every camera in turn and then releases it. Unlike
+        /// WaitHandle.WaitAll it takes any number of events, none included.
+        /// </summary>
+        protected static void WaitForAll(AutoResetEvent[] events)
+        {
+            foreach (AutoResetEvent done in events)
+            {
+                done.WaitOne();
+                done.Close();
+            }
+        }
+
+        /// <summary>
+        /// Ends the bulk run on its completion callback. A run that threw, for example on a file
+        /// that could not be read, is logged and shown instead of ending the process.
+        /// </summary>
+        protected void EndBulkRun(Action endInvoke)
+        {
+            try
+            {
+                endInvoke();
+            }
+            catch (Exception ex)
+            {
+                Program.logger.Error(opName + " failed: " + ex.Message, ex);
+                MessageBox.Show(opName + " failed: " + ex.Message, opName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 

@@ -110,9 +110,8 @@ namespace ObleNex.IQPhoenix.CamOps
                 opDelegate.BeginInvoke(cam, oid, value, wrapper.SetOidResult, opDelegate);
             }
             
-            // Blocks this pool thread until all cameras finish. WaitAll throws for an empty array
-            // and for more than 64 handles, so the list must hold between 1 and 64 cameras.
-            WaitHandle.WaitAll(setOidDone);
+            // Blocks this pool thread until all cameras finish.
+            WaitForAll(setOidDone);
         }
 
         private void SetCamOid(Camera cam, string oid, string value)

@@ -466,7 +466,7 @@ namespace ObleNex.IQPhoenix.CamOps
                     }
                     d.BeginInvoke(camera, callback, d);
                 }
-                WaitHandle.WaitAll(events);
+                WaitForAll(events);
             }
 
             private bool RunOnCamera(Camera camera)

@@ -74,7 +74,7 @@ namespace ObleNex.IQPhoenix.CamOps
 
                     BulkUpdateDelegate dlgt = new BulkUpdateDelegate(DoBulkUpdate);
                     // The delegate is passed as state so AllUpdateDone can call EndInvoke on it;
-                    // this releases the async call and rethrows any exception from DoBulkUpdate
+                    // this releases the async call and reports any exception from DoBulkUpdate
                     // there.
                     dlgt.BeginInvoke(uploadFile, AllUpdateDone, dlgt);
 
@@ -94,7 +94,7 @@ namespace ObleNex.IQPhoenix.CamOps
         private void AllUpdateDone(IAsyncResult ar)
         {
             BulkUpdateDelegate caller = (BulkUpdateDelegate)ar.AsyncState;
-            caller.EndInvoke(ar);
+            EndBulkRun(delegate { caller.EndInvoke(ar); });
 
             this.RediscoverAllCameras();
             this.ShowOpResult();
@@ -107,6 +107,7 @@ namespace ObleNex.IQPhoenix.CamOps
             // The whole file is read once and the same byte array is shared by every camera
             // upload.
             byte[] fileBytes = reader.ReadBytes((int)fs.Length);
+            reader.Close();
 
             // One event per camera, indexed by list position, so WaitAll can block until every
             // upload has reported back.
@@ -126,10 +127,10 @@ namespace ObleNex.IQPhoenix.CamOps
                 Thread.Sleep(1000);
             }
 
-            // WaitAll throws on an empty array, so an empty camera list skips the wait.
+            // An empty camera list skips the wait.
             if (waitEvents.Length > 0)
             {
-                WaitHandle.WaitAll(waitEvents);
+                WaitForAll(waitEvents);
             }
         }
 

@@ -141,16 +141,15 @@ namespace ObleNex.IQPhoenix.CamOps
 				dlgt.BeginInvoke(camera, fileBytes, new AsyncCallback(aw.SetConfigResult), dlgt);
 			}
 
-			// Blocks until every camera's callback signals. WaitAll on the thread pool is limited
-			// to 64 handles.
-			WaitHandle.WaitAll(autoResetEvents);
+			// Blocks until every camera's callback signals.
+			WaitForAll(autoResetEvents);
 
 		}
 
 		private void AllSetConfigDone(IAsyncResult ar)
 		{
 			BulkUpdateDelegate dlgt = (BulkUpdateDelegate)ar.AsyncState;
-			dlgt.EndInvoke(ar);
+			EndBulkRun(delegate { dlgt.EndInvoke(ar); });
 
 			RediscoverAllCameras();
 
@@ -240,7 +239,11 @@ namespace ObleNex.IQPhoenix.CamOps
                 if (result)
                 {
                     //Enable temperature back in the OID in case the device had it disabled
-                    HttpClient.SetOID(camera.IpAddressStr, camera.AdminPassword, "2.11", "TB", "1", out errmsg);
+                    string oidMessage;
+                    if (!HttpClient.SetOID(camera.IpAddressStr, camera.AdminPassword, "2.11", "TB", "1", out oidMessage))
+                    {
+                        errmsg = (errmsg == null ? "" : errmsg + " ") + "Enabling temperature failed: " + oidMessage;
+                    }
                 }
 			}
 

@@ -77,11 +77,11 @@ namespace ObleNex.IQPhoenix.CamOps {
 
 		/// <summary>
 		/// Called on completion of DoBulkUpdate; EndInvoke comes first so an exception from the
-		/// bulk run surfaces here.
+		/// bulk run is reported here.
 		/// </summary>
 		private void AllUpdateDone(IAsyncResult ar) {
 			BulkUpdateDelegate del = (BulkUpdateDelegate)ar.AsyncState;
-			del.EndInvoke(ar);
+			EndBulkRun(delegate { del.EndInvoke(ar); });
 
 			// rediscover to refresh status
 			RediscoverAllCameras();
@@ -99,6 +99,7 @@ namespace ObleNex.IQPhoenix.CamOps {
             FileStream fStream = new FileStream(uploadFile, FileMode.Open, FileAccess.Read);
             BinaryReader fileReader = new BinaryReader(fStream);
             byte[] fileBytes = fileReader.ReadBytes((int)fStream.Length);
+            fileReader.Close();
 
             // start delegate thread for each one
             AutoResetEvent[] waitHandles = new AutoResetEvent[cameras.Count];
@@ -117,7 +118,7 @@ namespace ObleNex.IQPhoenix.CamOps {
             }
 
             // wait
-            WaitHandle.WaitAll(waitHandles);
+            WaitForAll(waitHandles);
         }
 
         /// <summary>

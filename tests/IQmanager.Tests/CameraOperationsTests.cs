@@ -145,6 +145,40 @@ namespace IQmanager.Tests
             Assert.Equal("10.78.0.40", lab.Camera("00-50-1A-08-11-05").Ip);
             Assert.Equal("10.78.0.40", dock.IpAddressStr);
             Assert.NotNull(LabFixture.Discover("10.78.0.40:80"));
+
+            // The camera's own address is the first of the range, and only the port changes.
+            view.Status = "";
+            new AssignIPAddress(new List<Camera> { dock }, view, false, "10.78.0.40", "255.255.255.0", "10.78.0.1", "8081").AssignIpAddress();
+            Assert.True(LabFixture.Pump(() => view.Status.Contains("completed"), 90000));
+            Assert.Equal("Assign IP completed. 1 succeeded, 0 failed, 0 skipped", view.Status);
+            Assert.Equal(8081, lab.Camera("00-50-1A-08-11-05").Port);
+            Assert.Equal(8081, dock.Info.httpPort);
+        }
+
+        [Fact]
+        public void SetConfigurationReportsAFileThatCannotBeRead()
+        {
+            using (var form = LabFixture.MainForm())
+            {
+                var dock = LabFixture.Discover("10.78.0.22:80");
+                string file = Path.Combine(Path.GetTempPath(), "site.cfg");
+                File.WriteAllText(file, "2.11=0\n");
+                // Another program holds the file open.
+                using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                {
+                    LabFixture.Answering(dialog =>
+                    {
+                        dialog.Controls.OfType<ComboBox>().ElementAt(1).Text = file;
+                        LabFixture.Click(dialog, "Open");
+                    }, () => Operations(form).SetConfiguration(new List<Camera> { dock }));
+
+                    Assert.True(LabFixture.Pump(() => Application.OpenForms.Cast<Form>().Any(box => box.Text == "Set configuration")));
+                    LabFixture.CloseMessageBoxes();
+                    Assert.True(LabFixture.Pump(() => LabFixture.StatusText(form).Contains("completed")));
+                }
+                Assert.Equal("Set configuration completed. 0 succeeded, 0 failed, 1 skipped", LabFixture.StatusText(form));
+                Assert.Equal("1", lab.Camera("00-50-1A-08-11-05").Get("2.11"));
+            }
         }
 
         [Fact]

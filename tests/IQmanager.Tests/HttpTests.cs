@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using ObleNex.IQPhoenix;
 using ObleNex.IQPhoenix.CamOps;
@@ -59,6 +60,39 @@ namespace IQmanager.Tests
             string message;
             Assert.False(HttpClient.SetOID("10.78.0.22:80", "system", "2.5", "TB", "9.9", out message));
             Assert.Contains("400", message);
+
+            // More cameras than one wait takes at once: here 65 entries at Dock's address, which
+            // get the connections that 65 cameras at their own addresses would have.
+            System.Net.ServicePointManager.FindServicePoint(new Uri("http://10.78.0.22:80")).ConnectionLimit = 65;
+            var many = Enumerable.Range(0, 65).Select(i => new Camera { AdminPassword = "system" }).ToList();
+            for (int i = 0; i < many.Count; i++)
+            {
+                many[i].Info.macAddr = new byte[] { 0x00, 0x50, 0x1A, 0x09, 0x00, (byte)i };
+                many[i].Info.ipAddr = Utils.Util.IPStrToNetwordOrderUint("10.78.0.22");
+                many[i].Info.httpPort = 80;
+            }
+            view.Status = "";
+            new BulkSetOid(many, view).SetOid("2.11", "1");
+            Assert.True(LabFixture.Pump(() => view.Status.Contains("completed")));
+            Assert.Equal("Set OID completed. 65 succeeded, 0 failed, 0 skipped", view.Status);
+
+            // No camera is left once the one without a password is dropped.
+            using (var form = LabFixture.MainForm())
+            {
+                var unknown = LabFixture.Discover("10.78.0.21:80");
+                unknown.AdminPassword = null;
+                LabFixture.Answering(window =>
+                {
+                    if (window.Controls["textBox0"] != null)
+                    {
+                        window.Controls["textBox0"].Text = "2.11";
+                        window.Controls["textBox1"].Text = "0";
+                    }
+                    LabFixture.Click(window, "OK");
+                }, () => LabFixture.Field<CameraOperations>(form, "camOperations").SetOid(new List<Camera> { unknown }));
+                Assert.True(LabFixture.Pump(() => LabFixture.StatusText(form).Contains("completed")));
+                Assert.Equal("Set OID completed. 0 succeeded, 0 failed, 0 skipped", LabFixture.StatusText(form));
+            }
         }
 
         [Fact]
