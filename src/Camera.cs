@@ -353,6 +353,7 @@ namespace ObleNex.IQPhoenix
             catch (Exception)
             {
             }
+            pingSender.Dispose();
 
             return result;
         }
@@ -381,9 +382,11 @@ namespace ObleNex.IQPhoenix
                 Program.logger.Info(this + ", Get uptime exception: " + ex.Message);
                 // An unknown OID will not become known on a later poll, so polling stops until
                 // StartGettingUptime is called again.
-                if (ex is UnknownOIDException)
+                // The timer is read once, since another thread may clear the field meanwhile.
+                System.Threading.Timer timer = uptimeTimer;
+                if (ex is UnknownOIDException && timer != null)
                 {
-                    uptimeTimer.Dispose();
+                    timer.Dispose();
                     uptimeTimer = null;
                 }
             }

@@ -68,22 +68,25 @@ namespace ObleNex.IQPhoenix
             UInt32 numCamerasFound;
             List<Camera> discCamL = new List<Camera>();
 
-            // The device handle is created once and then reinitialised for later searches. This
-            // path does not take rediscoveryLock, unlike RediscoverLocalCamera.
-            if (handleSearch == 0)
-                IQDeviceApi.InitDiscovery(out handleSearch);
-            else
-                IQDeviceApi.ReinitDiscovery(handleSearch);
-
-            IQDeviceApi.DiscoverCameras(handleSearch, out numCamerasFound);
-
-            for (UInt32 index = 0; index < numCamerasFound; index++)
+            // The device handle is created once and then reinitialised for later searches. It is
+            // shared with RediscoverLocalCamera, so the search holds rediscoveryLock as it does.
+            lock (rediscoveryLock)
             {
-                var camInfo = new DEVICE_INFO();
+                if (handleSearch == 0)
+                    IQDeviceApi.InitDiscovery(out handleSearch);
+                else
+                    IQDeviceApi.ReinitDiscovery(handleSearch);
 
-                IQDeviceApi.GetCameraProperties(handleSearch, index, ref camInfo);
-                var cam = new Camera { Info = camInfo, IsLocal = true, FromConfig = false };
-                discCamL.Add(cam);
+                IQDeviceApi.DiscoverCameras(handleSearch, out numCamerasFound);
+
+                for (UInt32 index = 0; index < numCamerasFound; index++)
+                {
+                    var camInfo = new DEVICE_INFO();
+
+                    IQDeviceApi.GetCameraProperties(handleSearch, index, ref camInfo);
+                    var cam = new Camera { Info = camInfo, IsLocal = true, FromConfig = false };
+                    discCamL.Add(cam);
+                }
             }
 
             discCamL.Sort(CamComparisonByName);
@@ -263,6 +266,7 @@ namespace ObleNex.IQPhoenix
                 // Any failure while probing or parsing is logged and swallowed, so a half-filled
                 // camera is dropped and null is returned.
                 Program.logger.Error(macStr + "DiscoveryCameraHttp exception: " + e.Message + Environment.NewLine + e.StackTrace);
+                camera = null;
             }
             return camera;
         }

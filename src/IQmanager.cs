@@ -260,6 +260,7 @@ namespace ObleNex.IQPhoenix
             {
                 ImportConfig(importConfig_dlg.FileName);
             }
+            importConfig_dlg.Dispose();
         }
 
         private void OnMenuFileExport(Object obj, EventArgs ea)
@@ -762,9 +763,6 @@ namespace ObleNex.IQPhoenix
                 return;
             }
 
-            // Reset
-            this.Reset();
-
             // Import configuration
             List<Camera> localCamsList;
             List<Camera> globalCamsList;
@@ -775,8 +773,8 @@ namespace ObleNex.IQPhoenix
             // isDetailsView (tree view vs list view)
             // groups (all group file names under the group node)
             bool loadStatus = IQmanagerConfiguration.LoadConfiguration(configFile, out localCamsList, out globalCamsList, out bool isDetailsView, out CameraTreeNodeGroup groups);
-            // Reset has already cleared the tree nodes and the visible view by this point, so a
-            // failed load returns with both left empty.
+            // A failed load returns before the tree nodes and the visible view are reset, so the
+            // cameras shown stay, and so does the file they are saved to.
             if (loadStatus == false)
             {
                 System.Windows.Forms.MessageBox.Show(
@@ -787,6 +785,9 @@ namespace ObleNex.IQPhoenix
                     MessageBoxIcon.Error);
                 return;
             }
+
+            // Reset
+            this.Reset();
             // Only the local count is logged.
             Program.logger.Info(localCamsList.Count + " local cameras loaded from configuration");
 

@@ -21,6 +21,7 @@ namespace ObleNex.IQPhoenix
             // Setting this is what asks the base class to bring the first instance's window to the
             // front when a second launch is forwarded.
             eventArgs.BringToForeground = true;
+            base.OnStartupNextInstance(eventArgs);
             // Show is called as well so the window is made visible again if it was hidden, not
             // only raised.
             MainForm.Show();

@@ -188,28 +188,28 @@ namespace IQDeviceDll
         public static extern ERROR_CODE GetProductName(
             UInt64 handleConnection,        // The device handle obtained from PerformLogin.
             System.Text.StringBuilder outProductName, //The product name string.
-            out uint inOutMaxLenProductName    //The length of the 'outProductName' string.
+            ref uint inOutMaxLenProductName    //The length of the 'outProductName' string.
             );
 
         [System.Runtime.InteropServices.DllImport("IQDevice.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern ERROR_CODE GetBootVersion(
             UInt64 handleConnection,        // The device handle obtained from PerformLogin.
             System.Text.StringBuilder outVersionString, // The BOOT version string.
-            out uint inOutMaxLenVersionString    // The length of the 'outVersionString' string.
+            ref uint inOutMaxLenVersionString    // The length of the 'outVersionString' string.
             );
 
         [System.Runtime.InteropServices.DllImport("IQDevice.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern ERROR_CODE GetFirmwareVersion(
             UInt64 handleConnection,        // The device handle obtained from PerformLogin.
             System.Text.StringBuilder outVersionString, // The BFSD version string.
-            out uint inOutMaxLenVersionString    // The length of the 'outVersionString' string.
+            ref uint inOutMaxLenVersionString    // The length of the 'outVersionString' string.
             );
 
         [System.Runtime.InteropServices.DllImport("IQDevice.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
         public static extern ERROR_CODE GetImagerType(
             UInt64 handleConnection,        // The device handle obtained from PerformLogin.
             System.Text.StringBuilder outImagerTypeString, // The imager type.
-            out uint inOutMaxLenImagerTypeString    // The length of the 'outImagerTypeString' string.
+            ref uint inOutMaxLenImagerTypeString    // The length of the 'outImagerTypeString' string.
             );
 
         [System.Runtime.InteropServices.DllImport("IQDevice.dll", CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
@@ -244,7 +244,7 @@ namespace IQDeviceDll
         public static extern ERROR_CODE GetConfigData(
             UInt64 handleConnection,                    // The device handle obtained from PerformLogin.
             byte[] outConfigData,                        // The BFSD outputs it's content of it's configuration structures (configuration structures apply to the entire BFSD environment including imaging and networking as well as communications configuration settings) to this data in a text-delimited format. Call GetCongfigDataLength prior to this call.
-            out uint inOutConfigDataLength                // Specify the length of the 'outConfigData' buffer. Upon return, this parameter will specify how many bytes were copied to 'outConfigData'. Call GetCongfigDataLength prior to this call.
+            ref uint inOutConfigDataLength                // Specify the length of the 'outConfigData' buffer. Upon return, this parameter will specify how many bytes were copied to 'outConfigData'. Call GetCongfigDataLength prior to this call.
             );
 
         /// <summary>
@@ -254,7 +254,7 @@ namespace IQDeviceDll
         public static extern ERROR_CODE SetConfigData(
             UInt64 handleConnection,    // The device handle obtained from PerformLogin.
             byte[] configData,            // The configuration data (formatted as data output from the HOST API 'GetConfigData') to load into the device.
-            out uint inOutConfigDataLength    // Specifies how many bytes to read out of 'outConfigData'. Upon return, this parameter will specify how many bytes were read from 'outConfigData' and updated on the device.
+            ref uint inOutConfigDataLength    // Specifies how many bytes to read out of 'outConfigData'. Upon return, this parameter will specify how many bytes were read from 'outConfigData' and updated on the device.
             );
 
         /// <summary>

@@ -85,18 +85,17 @@ namespace ObleNex.IQPhoenix.Utils
                                         productModelPath.Add(familyName);
                                         productModelPath.Add(productName);
 
-                                        // Add throws when a product name appears twice. The catch
-                                        // below then ends parsing, and the dictionary keeps only
-                                        // the entries added before the duplicate.
-                                        products.Add(productName, productModelPath);
+                                        // A product name that appears twice takes its last entry.
+                                        products[productName] = productModelPath;
                                     }
                                 }
                             }
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Program.logger.Error("ProductModels.xml could not be read: " + ex.Message, ex);
                 }
 
                 finally

@@ -55,7 +55,7 @@ namespace ObleNex.IQPhoenix.Utils
 
                 }
                 //no error checkings for the last  command
-                IQDeviceApi.SendCommand(camera.Handle, "monitor logging memory");
+                IQDeviceApi.SendCommand(camera.Handle, "monitor logging memory\r");
 
             }
         }

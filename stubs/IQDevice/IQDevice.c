@@ -11,8 +11,9 @@
  * "boot" (time of the last start) and the logging keys, and "<MAC>/ram/" is the folder the
  * camera's FTP side serves as /ram. "dhcp.pool" holds the first and last address DHCP hands out.
  *
- * A login needs the camera's management password. Commands are answered as a camera does, each
- * reply ending with the "Local_" prompt: "config write /ram/<file>" writes the configuration,
+ * A login needs the camera's management password. A command runs once its line ends with a
+ * carriage return; text sent without one waits for the rest of its line. Commands are answered as
+ * a camera does, each reply ending with the "Local_" prompt: "config write /ram/<file>" writes the configuration,
  * "config read /ram/<file>" applies one ("%Error" lines name settings that do not apply),
  * "config default" restores the factory settings, "init del 0" reboots, and the "set log ..." and
  * "monitor logging memory" commands switch the camera's logging. Anything else answers "%Error".
@@ -80,6 +81,7 @@ typedef struct {
     int used;
     char mac[32];
     char response[4096];
+    char pending[LINE_LEN];     /* a command line still waiting for its carriage return */
 } Session;
 
 static char found[MAX_CAMERAS][32];   /* MACs of the last discovery, by device index */
@@ -400,6 +402,7 @@ EXPORT int PerformLogin(uint32_t uiIpAddr, const char *devicePassword, const cha
                 sessions[s].used = 1;
                 snprintf(sessions[s].mac, sizeof sessions[s].mac, "%s", cam.mac);
                 sessions[s].response[0] = 0;
+                sessions[s].pending[0] = 0;
                 *handleConnection = (uint64_t)s + 1;
                 return SUCCESS;
             }
@@ -501,7 +504,14 @@ EXPORT int SendCommand(uint64_t handleConnection, const char *command)
         return FAILURE_NOT_LOGGEDIN;
     if (!command || !load(s->mac, &cam))
         return FAILURE_DEVICE_NOT_FOUND;
-    snprintf(cmd, sizeof cmd, "%s", command);
+    size_t held = strlen(s->pending);
+    snprintf(s->pending + held, sizeof s->pending - held, "%s", command);
+    if (!strchr(s->pending, '\r')) {
+        s->response[0] = 0;
+        return SUCCESS;
+    }
+    snprintf(cmd, sizeof cmd, "%s", s->pending);
+    s->pending[0] = 0;
     cmd[strcspn(cmd, "\r\n")] = 0;
 
     if (strncmp(cmd, "config write ", 13) == 0)

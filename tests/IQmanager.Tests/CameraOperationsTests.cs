@@ -182,6 +182,26 @@ namespace IQmanager.Tests
         }
 
         [Fact]
+        public void RetrieveLogStartsLoggingToMemory()
+        {
+            using (var form = LabFixture.MainForm())
+            {
+                var lobby = CameraDiscovery.DiscoverLocalCameras().Single(c => c.Info.name == "Lobby");
+                lobby.AdminPassword = "system";
+                string log = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".log");
+                LabFixture.Answering(dialog =>
+                {
+                    dialog.Controls.OfType<ComboBox>().ElementAt(1).Text = log;
+                    LabFixture.Click(dialog, "Save");
+                }, () => Operations(form).RetrieveCameraLog(new List<Camera> { lobby }));
+
+                Assert.True(LabFixture.Pump(() => lab.Camera("00-50-1A-07-11-01").Get("logging") == "memory"));
+                Assert.Equal("mem", lab.Camera("00-50-1A-07-11-01").Get("log.dest"));
+                Assert.Equal("info", lab.Camera("00-50-1A-07-11-01").Get("log.level"));
+            }
+        }
+
+        [Fact]
         public void ChangePasswordLeavesTheCameraOnlyTheNewOne()
         {
             using (var form = LabFixture.MainForm())

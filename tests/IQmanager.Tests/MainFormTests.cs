@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using ObleNex.IQPhoenix;
@@ -84,6 +85,38 @@ namespace IQmanager.Tests
             }
             Assert.True(new ListViewItemComparer((int)CameraColumns.IP, true).Compare(rows[1], rows[0]) < 0);
             Assert.True(new ListViewItemComparer((int)CameraColumns.UP_TIME, true).Compare(rows[1], rows[0]) < 0);
+        }
+
+        [Fact]
+        public void ImportOfACorruptedFileKeepsTheCamerasShown()
+        {
+            using (var form = LabFixture.MainForm())
+            {
+                form.treeviewCameras.PlaceCameras(new List<Camera> { LabFixture.Discover("10.78.0.21:80") }, false, false);
+                string file = Path.GetTempFileName();
+                File.WriteAllText(file, "<IQmanager><Cameras><camera name=\"x\" macAddr=\"zz\"");
+                string error = null;
+                LabFixture.Answering(window =>
+                {
+                    if (window.Text == "Import")
+                    {
+                        LabFixture.Click(window, "No");
+                    }
+                    else if (window.Text == "Import Config File")
+                    {
+                        window.Controls.OfType<ComboBox>().ElementAt(1).Text = file;
+                        LabFixture.Click(window, "Open");
+                    }
+                    else
+                    {
+                        error = window.Text;
+                        LabFixture.Click(window, "OK");
+                    }
+                }, () => LabFixture.Field<ToolStripMenuItem>(form, "importToolStripMenuItem").PerformClick());
+
+                Assert.Equal("Load Configuration Error", error);
+                Assert.Equal("Gate", form.treeviewCameras.treenodeAll.Cameras.Single().Value.Info.name);
+            }
         }
 
         [Fact]
