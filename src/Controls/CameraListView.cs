@@ -404,7 +404,7 @@ namespace ObleNex.IQPhoenix.Controls
 
                     item.Remove();
 				}
-				else
+				else if (item.AssociatedCamera != null)
 				{
 					Camera cam = item.AssociatedCamera;
 					// Outside a group folder, a camera belonging to a group is not removed; it is
@@ -651,9 +651,9 @@ namespace ObleNex.IQPhoenix.Controls
                     camItem.SubItems[5].Text = camera.Uptime;
                     camItem.SubItems[6].Text = camera.Info.httpPort.ToString();
                     camItem.SubItems[7].Text = (camera.IsLocal) ? ObleNex.IQPhoenix.Properties.Resources.FolderLocal : ObleNex.IQPhoenix.Properties.Resources.FolderGlobal;
-                    // Group and problem cells are blanked on refresh, so a group path shown by
-                    // ShowCameras is cleared after the first property refresh of that camera.
-                    camItem.SubItems[8].Text = "";
+                    // The group cell shows the group path again, as ShowCameras does; the problem
+                    // cell is blanked.
+                    camItem.SubItems[8].Text = camera.GroupPathStr;
                     camItem.SubItems[9].Text = "";
                     SetItemIcon(camera, camItem);
 

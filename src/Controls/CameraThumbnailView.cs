@@ -133,6 +133,7 @@ namespace ObleNex.IQPhoenix.Controls
             {
                 t.StopShowCamImage();
                 this.Controls.Remove(t);
+                t.Dispose();
             }
             this.ResumeLayout(false);
             this.PerformLayout();
@@ -193,10 +194,12 @@ namespace ObleNex.IQPhoenix.Controls
         public void StopShowCamImages()
         {
             // Each thumbnail's image display is stopped before the controls are cleared, so no
-            // thumbnail is left loading images after it has left the panel.
-            foreach (Thumbnail thumb in this.Controls)
+            // thumbnail is left loading images after it has left the panel. Disposing a thumbnail
+            // takes it out of Controls, so a copy is walked.
+            foreach (Thumbnail thumb in new System.Collections.ArrayList(this.Controls))
             {
                 thumb.StopShowCamImage();
+                thumb.Dispose();
             }
             this.Controls.Clear();
             return;
@@ -252,7 +255,9 @@ namespace ObleNex.IQPhoenix.Controls
             // taken out of selectedCameras here.
             if (this.Controls.ContainsKey(camera.MacAddr))
             {
+                Control thumb = this.Controls[camera.MacAddr];
                 this.Controls.RemoveByKey(camera.MacAddr);
+                thumb.Dispose();
             }
             return;
         }
@@ -538,24 +543,27 @@ namespace ObleNex.IQPhoenix.Controls
                     {
                         // When the selected node is not a group, a camera that belongs to a group
                         // cannot be deleted here. It is listed in the message instead and stays in
-                        // the view. If no node is selected at all, selectedNode is null, and any
-                        // camera that reaches RemoveCamera will throw.
+                        // the view. If no node is selected at all, nothing is removed.
                         if (cam.BelongToGroup && !(selectedNode is CameraTreeNodeGroup))
                         {
                             sb.Append(Environment.NewLine + cam + ": " + cam.GroupPathStr);
                         }
-                        else
+                        else if (selectedNode != null)
                         {
                             selectedNode.RemoveCamera(cam);
                             if (this.Controls.ContainsKey(cam.MacAddr))
                             {
+                                Control thumb = this.Controls[cam.MacAddr];
                                 this.Controls.RemoveByKey(cam.MacAddr);
+                                thumb.Dispose();
                             }
                             // The default configuration is saved once for each camera removed from
                             // a group, not once per delete.
                             if (selectedNode is CameraTreeNodeGroup) { this.iqmanager.SaveDefaultConfig(); }
                         }
                     }
+                    // The deleted cameras leave the selection with their thumbnails.
+                    this.selectedCameras.RemoveAll(cam => !this.Controls.ContainsKey(cam.MacAddr));
                     if (sb.Length > 0)
                     {
                         MessageBox.Show("The following cameras are in groups and cannot be deleted:" + sb.ToString(),

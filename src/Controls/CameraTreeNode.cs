@@ -328,7 +328,10 @@ namespace ObleNex.IQPhoenix.Controls
         {
             if (cam.IsMissing)
             {
-                AddCamera(cam);
+                if (!cameras.ContainsKey(cam.MacAddr))
+                {
+                    AddCamera(cam);
+                }
             }
             else
             {
@@ -605,9 +608,12 @@ namespace ObleNex.IQPhoenix.Controls
             {
                 CaseInsensitiveList tree = new CaseInsensitiveList();
                 // Both slash kinds separate names, and empty segments are dropped, so "A//B" and
-                // "A\B" name the same group. A path with no names leaves ss empty, and ss[0]
-                // throws.
+                // "A\B" name the same group. A path with no names is passed over.
                 string[] ss = groupPath.Split(new char[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
+                if (ss.Length == 0)
+                {
+                    continue;
+                }
                 tree.Add(ss[0]);
                 for (int i = 1; i < ss.Length; i++)
                 {
@@ -770,8 +776,8 @@ namespace ObleNex.IQPhoenix.Controls
         }
 
         /// <summary>
-        /// Returns false only when the user declines to replace a same-named group; every other
-        /// path returns true.
+        /// Returns false when a group is pasted into itself or one of its subgroups, or when the
+        /// user declines to replace a same-named group; every other path returns true.
         /// </summary>
         public bool PasteItem(object item)
         {
@@ -780,6 +786,15 @@ namespace ObleNex.IQPhoenix.Controls
                 CameraTreeNodeGroup gn = (CameraTreeNodeGroup)item;
                 //Clone the node beecause this node may has been pasted before. 
                 //and it contains wrong Camera Tree Node information about last "Selected" node
+
+                // A group is not pasted into itself or into one of its own subgroups.
+                for (TreeNode node = this; node != null; node = node.Parent)
+                {
+                    if (object.ReferenceEquals(node, gn))
+                    {
+                        return false;
+                    }
+                }
 
                 DialogResult result = DialogResult.Yes;
                 // Matching uses Name, which CreateSubGroup leaves null until a rename is
@@ -790,7 +805,7 @@ namespace ObleNex.IQPhoenix.Controls
                     if (result == DialogResult.Yes)
                     {
                         CameraTreeNodeGroup existNode = (CameraTreeNodeGroup)Nodes[gn.Name];
-                        Nodes.RemoveByKey(gn.Name);
+                        existNode.Remove();
                     }
                     else
                     {

@@ -376,9 +376,12 @@ namespace ObleNex.IQPhoenix.Controls
             {
                 CaseInsensitiveList items = new CaseInsensitiveList();
                 // Both slash kinds split the path and empty entries are dropped, so "A//B/" gives
-                // the names A and B. An empty path leaves groupNames empty, and the next line then
-                // throws.
+                // the names A and B. A path with no names is passed over.
                 string[] groupNames = path.Split(new char[2] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
+                if (groupNames.Length == 0)
+                {
+                    continue;
+                }
                 items.Add(groupNames[0]);
                 for (int i = 1; i < groupNames.Length; ++i)
                 {

@@ -222,15 +222,13 @@ namespace ObleNex.IQPhoenix.Controls
                         else if (e.Data.GetDataPresent(typeof(List<Object>)))
                         {
                             List<Object> droppedNodeList = (List<Object>)e.Data.GetData(typeof(List<Object>));
-                            // Groups are detached from their old parents before pasting. Cameras
-                            // are left for PasteItem to handle.
+                            // Each item is pasted on its own. A group is detached from its old
+                            // parent only when its paste succeeds.
                             foreach (Object thing in droppedNodeList)
                             {
-                                if (thing is CameraTreeNodeGroup)
+                                if (node.PasteItem(thing) && thing is CameraTreeNodeGroup)
                                     ((CameraTreeNodeGroup)thing).Remove();
                             }
-                            //PasteItem removes them from parent only if they are on cameratreeview
-                            node.PasteItem(droppedNodeList);
                         }
                         // Restores the tree selection that HighlightDropTarget changed while
                         // hovering.
@@ -257,9 +255,10 @@ namespace ObleNex.IQPhoenix.Controls
 		{
 			listView.Focus();
 			dragDestination = listView;
-			// Remembers the selection on entry so hover highlighting can be undone. Entries are
-			// added on every enter and never cleared here, so the list only grows.
+			// Remembers the selection on entry so hover highlighting can be undone. The rows of an
+			// earlier drag are forgotten first.
 			selectedNodeBeforeDragging = (CameraTreeNode)treeView.SelectedNode;
+			selectedItemsBeforeDragging.Clear();
 			foreach (CameraListViewItem listItem in listView.SelectedItems)
 			{
 				selectedItemsBeforeDragging.Add(listItem);

@@ -88,12 +88,11 @@ namespace ObleNex.IQPhoenix.Controls
                 secsY = TimeSpan.Parse(yParts[0]).TotalSeconds;
             }
 
-            // Equal up-times return -1, never 0, so this comparison never reports two items as
-            // equal.
+            // Equal up-times return 0.
             daysSinceX = Convert.ToInt32(secsX) - Convert.ToInt32(secsY);
-            if (daysSinceX <= 0)
+            if (daysSinceX < 0)
                 rtn = -1;
-            else
+            else if (daysSinceX > 0)
                 rtn = 1;
 
             return (rtn);

@@ -85,6 +85,7 @@ namespace IQmanager.Tests
             }
             Assert.True(new ListViewItemComparer((int)CameraColumns.IP, true).Compare(rows[1], rows[0]) < 0);
             Assert.True(new ListViewItemComparer((int)CameraColumns.UP_TIME, true).Compare(rows[1], rows[0]) < 0);
+            Assert.Equal(0, new ListViewItemComparer((int)CameraColumns.UP_TIME, true).Compare(rows[0], rows[0]));
         }
 
         [Fact]
@@ -116,6 +117,83 @@ namespace IQmanager.Tests
 
                 Assert.Equal("Load Configuration Error", error);
                 Assert.Equal("Gate", form.treeviewCameras.treenodeAll.Cameras.Single().Value.Info.name);
+            }
+        }
+
+        [Fact]
+        public void DeletingAFamilyRowLeavesItAndTheCameras()
+        {
+            using (var form = LabFixture.MainForm())
+            {
+                var tree = form.treeviewCameras;
+                tree.PlaceCameras(new List<Camera> { LabFixture.Discover("10.78.0.21:80") }, false, false);
+                tree.SelectedNode = tree.treenodeFamily;
+                form.OnAfterTreeNodeSelect(tree.treenodeFamily);
+                form.listViewCamDetails.Items[0].Selected = true;
+
+                LabFixture.Answering(box => LabFixture.Click(box, "Yes"), () => form.listViewCamDetails.OnDeleteClick(null, EventArgs.Empty));
+
+                Assert.Single(form.listViewCamDetails.Items);
+                Assert.Equal(1, tree.treenodeAll.CameraCount);
+            }
+        }
+
+        [Fact]
+        public void CameraStillMissingIsPlacedAgainWithTheOthers()
+        {
+            using (var form = LabFixture.MainForm())
+            {
+                var tree = form.treeviewCameras;
+                var gate = LabFixture.Discover("10.78.0.21:80");
+                gate.IsMissing = true;
+                tree.PlaceCameras(new List<Camera> { gate }, false, false);
+                tree.PlaceCameras(new List<Camera> { gate, LabFixture.Discover("10.78.0.22:80") }, false, false);
+                Assert.Equal(2, tree.treenodeAll.CameraCount);
+                Assert.Equal(1, tree.treenodeMissing.CameraCount);
+            }
+        }
+
+        [Fact]
+        public void GroupColumnKeepsTheGroupPathThroughARefresh()
+        {
+            using (var form = LabFixture.MainForm())
+            {
+                var tree = form.treeviewCameras;
+                var gate = LabFixture.Discover("10.78.0.21:80");
+                // A path of separators alone names no group and is passed over.
+                gate.GroupPaths.Add(@"\");
+                gate.GroupPaths.Add(@"Groups\Site");
+                tree.PlaceCameras(new List<Camera> { gate }, false, false);
+                tree.SelectedNode = tree.treenodeAll;
+                form.OnAfterTreeNodeSelect(tree.treenodeAll);
+
+                form.listViewCamDetails.RefreshCameraProperties(gate);
+
+                Assert.Equal(@"Groups\Site", form.listViewCamDetails.Items[gate.MacAddr].SubItems[8].Text);   // the group column
+            }
+        }
+
+        [Fact]
+        public void GroupRowDroppedOnItselfStaysInTheTree()
+        {
+            using (var form = LabFixture.MainForm())
+            {
+                var tree = form.treeviewCameras;
+                var list = form.listViewCamDetails;
+                var site = new CameraTreeNodeGroup("Site", 1) { Name = "Site" };
+                tree.treenodeGroups.Nodes.Add(site);
+                tree.treenodeGroups.Nodes.Add(new CameraTreeNodeGroup("Roof", 1) { Name = "Roof" });
+                tree.SelectedNode = tree.treenodeGroups;
+                form.OnAfterTreeNodeSelect(tree.treenodeGroups);
+                Application.DoEvents();
+                var row = list.Items["Site"].Bounds;
+                var at = list.PointToScreen(new System.Drawing.Point(row.X + 5, row.Y + row.Height / 2));
+                var drop = new DragEventArgs(new DataObject(new List<object> { site }), 0, at.X, at.Y, DragDropEffects.Move, DragDropEffects.Move);
+
+                LabFixture.Field<DragDropHandler>(form, "dragDropHandler").CameraListView_DragDrop(list, drop);
+
+                Assert.Same(tree.treenodeGroups, site.Parent);
+                Assert.Empty(site.Nodes);
             }
         }
 

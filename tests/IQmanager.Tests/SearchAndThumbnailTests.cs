@@ -90,6 +90,35 @@ namespace IQmanager.Tests
                 Assert.True(LabFixture.Pump(() => picture.Image != null));
                 Assert.Equal(320, picture.Image.Width);
                 view.StopShowCamImages();
+                Assert.All(tiles, tile => Assert.True(tile.IsDisposed));
+            }
+        }
+
+        [Fact]
+        public void ThumbnailDeleteTakesTheCamerasOutOfViewAndSelection()
+        {
+            using (var form = LabFixture.MainForm())
+            {
+                var view = new CameraThumbnailView();
+                form.Controls.Add(view);
+                view.Init(form);
+                var tree = form.treeviewCameras;
+                tree.PlaceCameras(new List<Camera> { LabFixture.Discover("10.78.0.21:80"), LabFixture.Discover("10.78.0.22:80") }, false, false);
+                view.ShowCameras(tree.treenodeAll);
+                var tiles = view.Controls.Cast<Thumbnail>().ToList();
+                view.SelectAll();
+
+                // With no folder selected nothing is deleted.
+                tree.SelectedNode = null;
+                LabFixture.Answering(box => LabFixture.Click(box, "Yes"), () => view.OnDeleteClick(null, System.EventArgs.Empty));
+                Assert.Equal(2, view.Controls.Count);
+
+                tree.SelectedNode = tree.treenodeAll;
+                LabFixture.Answering(box => LabFixture.Click(box, "Yes"), () => view.OnDeleteClick(null, System.EventArgs.Empty));
+                Assert.Empty(view.Controls);
+                Assert.All(tiles, tile => Assert.True(tile.IsDisposed));
+                Assert.Empty(view.GetSelectedCameras());
+                Assert.Equal(0, tree.treenodeAll.CameraCount);
             }
         }
     }
