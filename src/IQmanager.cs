@@ -788,6 +788,7 @@ namespace ObleNex.IQPhoenix
 
             // Reset
             this.Reset();
+
             // Only the local count is logged.
             Program.logger.Info(localCamsList.Count + " local cameras loaded from configuration");
 

@@ -99,9 +99,7 @@ namespace IQmanager.Tests
         {
             using (var form = LabFixture.MainForm())
             {
-                var view = new CameraThumbnailView();
-                form.Controls.Add(view);
-                view.Init(form);
+                var view = LabFixture.Field<CameraThumbnailView>(form, "cameraThumbnailView");
                 var tree = form.treeviewCameras;
                 tree.PlaceCameras(new List<Camera> { LabFixture.Discover("10.78.0.21:80"), LabFixture.Discover("10.78.0.22:80") }, false, false);
                 view.ShowCameras(tree.treenodeAll);
