@@ -166,11 +166,7 @@ namespace IQmanager.Tests
                 // Another program holds the file open.
                 using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
                 {
-                    LabFixture.Answering(dialog =>
-                    {
-                        dialog.Controls.OfType<ComboBox>().ElementAt(1).Text = file;
-                        LabFixture.Click(dialog, "Open");
-                    }, () => Operations(form).SetConfiguration(new List<Camera> { dock }));
+                    LabFixture.Answering(dialog => LabFixture.ChooseFile(dialog, file, "Open"), () => Operations(form).SetConfiguration(new List<Camera> { dock }));
 
                     Assert.True(LabFixture.Pump(() => Application.OpenForms.Cast<Form>().Any(box => box.Text == "Set configuration")));
                     LabFixture.CloseMessageBoxes();
@@ -189,11 +185,7 @@ namespace IQmanager.Tests
                 var lobby = CameraDiscovery.DiscoverLocalCameras().Single(c => c.Info.name == "Lobby");
                 lobby.AdminPassword = "system";
                 string log = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".log");
-                LabFixture.Answering(dialog =>
-                {
-                    dialog.Controls.OfType<ComboBox>().ElementAt(1).Text = log;
-                    LabFixture.Click(dialog, "Save");
-                }, () => Operations(form).RetrieveCameraLog(new List<Camera> { lobby }));
+                LabFixture.Answering(dialog => LabFixture.ChooseFile(dialog, log, "Save"), () => Operations(form).RetrieveCameraLog(new List<Camera> { lobby }));
 
                 Assert.True(LabFixture.Pump(() => lab.Camera("00-50-1A-07-11-01").Get("logging") == "memory"));
                 Assert.Equal("mem", lab.Camera("00-50-1A-07-11-01").Get("log.dest"));
@@ -229,11 +221,7 @@ namespace IQmanager.Tests
                 var gate = LabFixture.Discover("10.78.0.21:80");
                 string package = Path.Combine(Path.GetTempPath(), "motion.iqa");
                 File.WriteAllText(package, "application");
-                LabFixture.Answering(dialog =>
-                {
-                    dialog.Controls.OfType<ComboBox>().ElementAt(1).Text = package;
-                    LabFixture.Click(dialog, "Open");
-                }, () => Operations(form).LoadApplication(new List<Camera> { gate }));
+                LabFixture.Answering(dialog => LabFixture.ChooseFile(dialog, package, "Open"), () => Operations(form).LoadApplication(new List<Camera> { gate }));
 
                 Assert.True(LabFixture.Pump(() => LabFixture.StatusText(form).Contains("completed"), 60000));
                 Assert.Equal("Load application completed. 1 succeeded, 0 failed, 0 skipped", LabFixture.StatusText(form));

@@ -146,6 +146,13 @@ namespace IQmanager.Tests
             window.Controls.OfType<Button>().First(b => b.Text == button).PerformClick();
         }
 
+        /// <summary>Answers a file dialog: under Mono its second combo box holds the file name.</summary>
+        public static void ChooseFile(Form dialog, string path, string button)
+        {
+            dialog.Controls.OfType<ComboBox>().ElementAt(1).Text = path;
+            Click(dialog, button);
+        }
+
         /// <summary>A control or part of the program that it keeps in a private field.</summary>
         public static T Field<T>(object owner, string name)
         {

@@ -105,8 +105,7 @@ namespace IQmanager.Tests
                     }
                     else if (window.Text == "Import Config File")
                     {
-                        window.Controls.OfType<ComboBox>().ElementAt(1).Text = file;
-                        LabFixture.Click(window, "Open");
+                        LabFixture.ChooseFile(window, file, "Open");
                     }
                     else
                     {
