@@ -119,8 +119,8 @@ namespace ObleNex.IQPhoenix.Controls
             // Thumbnails to remove are gathered first because removing from Controls while
             // enumerating it would break the foreach.
             List<Thumbnail> thumbToRemove = new List<Thumbnail>();
-            // Thumbnails not found in the result list are removed, but selectedCameras is not
-            // updated here, so the selection can still hold cameras that are no longer shown.
+            // Thumbnails not found in the result list are removed, and their cameras leave the
+            // selection with them.
             foreach (Thumbnail t in this.Controls)
             {
                 if (!cameras.Contains(t.AssociatedCamera))
@@ -133,6 +133,7 @@ namespace ObleNex.IQPhoenix.Controls
             {
                 t.StopShowCamImage();
                 this.Controls.Remove(t);
+                this.selectedCameras.Remove(t.AssociatedCamera);
                 t.Dispose();
             }
             this.ResumeLayout(false);

@@ -64,6 +64,13 @@ namespace IQmanager.Tests
                 LabFixture.Field<ToolStripMenuItem>(form, "findToolStripMenuItem").PerformClick();
 
                 Assert.Equal(new[] { "Gate" }, form.listViewCamDetails.Items.Cast<ListViewItem>().Select(row => row.Text));
+
+                // In the thumbnail view, the cameras that the search hides leave the selection.
+                LabFixture.Field<ToolStripMenuItem>(form, "thumbnailToolStripMenuItem").PerformClick();
+                var view = LabFixture.Field<CameraThumbnailView>(form, "cameraThumbnailView");
+                view.SelectAll();
+                LabFixture.Field<ToolStripMenuItem>(form, "findToolStripMenuItem").PerformClick();
+                Assert.Equal(new[] { "Gate" }, view.GetSelectedCameras().Select(cam => cam.Info.name));
             }
         }
 
