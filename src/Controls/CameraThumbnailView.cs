@@ -552,12 +552,7 @@ namespace ObleNex.IQPhoenix.Controls
                         else if (selectedNode != null)
                         {
                             selectedNode.RemoveCamera(cam);
-                            if (this.Controls.ContainsKey(cam.MacAddr))
-                            {
-                                Control thumb = this.Controls[cam.MacAddr];
-                                this.Controls.RemoveByKey(cam.MacAddr);
-                                thumb.Dispose();
-                            }
+                            this.RemoveCameraItem(cam);
                             // The default configuration is saved once for each camera removed from
                             // a group, not once per delete.
                             if (selectedNode is CameraTreeNodeGroup) { this.iqmanager.SaveDefaultConfig(); }
