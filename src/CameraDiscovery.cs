@@ -377,7 +377,7 @@ namespace ObleNex.IQPhoenix
                     byte ipLowByte = camera.Info.macAddr[camera.Info.macAddr.Length - 1];
                     UInt32 devicesFound;
                     IQDeviceApi.FindDevicesInRange(handleSearch, ipLowByte, ipLowByte, out devicesFound);
-                    for (int i = 0; i < (long)devicesFound; i++)
+                    for (int i = 0; i < devicesFound; i++)
                     {
                         var camInfo = new DEVICE_INFO();
 

@@ -100,7 +100,7 @@ namespace ObleNex.IQPhoenix.CamOps
                 IQDeviceDll.ERROR_CODE rc = IQDeviceDll.IQDeviceApi.SetNetworkConfiguration(CameraDiscovery.HandleSearch,
                     camera.Info.macAddr, "root", camera.AdminPassword,
                     newIP, subnet, gateway, true);
-                result = (rc == IQDeviceDll.ERROR_CODE.SUCCESS)? true : false;
+                result = (rc == IQDeviceDll.ERROR_CODE.SUCCESS);
 
                 if (result)
                 {

@@ -80,7 +80,7 @@ namespace ObleNex.IQPhoenix.Controls
 				if (this.SelectedItems.Count == 1)
 				{
 					CameraListViewItem selectedItem = (CameraListViewItem)this.SelectedItems[0];
-					return ((CameraListViewItem)this.SelectedItems[0]).AssociatedCamera != null 
+					return selectedItem.AssociatedCamera != null 
 						&& selectedItem.AssociatedCamera.Info.ipAddr != 0;
 				}
 

@@ -848,7 +848,7 @@ namespace ObleNex.IQPhoenix.Controls
                 {
                     if (!ContainsCamera(cam))
                     {
-                        AddCamera((Camera)cam);
+                        AddCamera(cam);
                     }
                 }
                 return true;
