@@ -7,7 +7,6 @@ namespace ObleNex.IQPhoenix.Controls
 	using System.Windows.Forms;
 	using ObleNex.IQPhoenix.Properties;
 	using ObleNex.IQPhoenix.Utils;
-	using Utils;
 	using global::Utils;
 	using log4net;
 

@@ -38,7 +38,7 @@ namespace ObleNex.IQPhoenix.Controls
         private int CompareDate(string dateX, string dateY)
         {
             double secsX = 0, secsY = 0;
-            int daysSinceX = 0, daysSinceY = 0;
+            int secsDifference = 0;
             int xIdx = 0, yIdx = 0 ;
             int rtn = 0;
             // Only the first part of a multi-part string is read as the day count, so a string
@@ -89,10 +89,10 @@ namespace ObleNex.IQPhoenix.Controls
             }
 
             // Equal up-times return 0.
-            daysSinceX = Convert.ToInt32(secsX) - Convert.ToInt32(secsY);
-            if (daysSinceX < 0)
+            secsDifference = Convert.ToInt32(secsX) - Convert.ToInt32(secsY);
+            if (secsDifference < 0)
                 rtn = -1;
-            else if (daysSinceX > 0)
+            else if (secsDifference > 0)
                 rtn = 1;
 
             return (rtn);
