@@ -813,7 +813,7 @@ namespace ObleNex.IQPhoenix
             this.treeviewCameras.SetViewAndGroupFromConfig(isDetailsView, groups);
             // All Cameras is selected before the cameras are placed, so the view fills as they
             // arrive.
-            this.treeviewCameras.SelectedNode = (TreeNode)this.treeviewCameras.treenodeAll; // select All Cameras node
+            this.treeviewCameras.SelectedNode = this.treeviewCameras.treenodeAll; // select All Cameras node
             // Empty lists are skipped.
             if (localCamsList.Count > 0)
             {

@@ -159,7 +159,6 @@ namespace ObleNex.IQPhoenix.CamOps
                 if (status == HttpUploadStatus.Complete)
                 {
                     Program.logger.Info("Upload completed for " + camera + ". Waiting for camera to reboot.");
-                    DateTime startTime = DateTime.Now;
 
                     // Fixed delay before rediscovery so the camera has time to go down; probing
                     // too early could find it before it reboots.

@@ -1139,13 +1139,13 @@ namespace ObleNex.IQPhoenix.Controls
 				CameraGrouplistViewItem grpItem = (CameraGrouplistViewItem)item;
 				// Activating a group or family row navigates the tree to that node and refreshes
 				// the list for it.
-				this.iqmanager.treeviewCameras.SelectedNode = (TreeNode)grpItem.AssociatedGrpNode;
+				this.iqmanager.treeviewCameras.SelectedNode = grpItem.AssociatedGrpNode;
 				this.iqmanager.OnAfterTreeNodeSelect(grpItem.AssociatedGrpNode);
 			}
             else if (item is CameraFamilyListViewItem)
             {
                 CameraFamilyListViewItem familyItem = (CameraFamilyListViewItem)item;
-                this.iqmanager.treeviewCameras.SelectedNode = (TreeNode)((CameraFamilyListViewItem)item).AssociatedFamilyNode;
+                this.iqmanager.treeviewCameras.SelectedNode = familyItem.AssociatedFamilyNode;
 				this.iqmanager.OnAfterTreeNodeSelect(familyItem.AssociatedFamilyNode);
             }
 		}

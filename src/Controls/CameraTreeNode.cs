@@ -843,7 +843,6 @@ namespace ObleNex.IQPhoenix.Controls
             else if (item is List<Camera>)
             {
                 List<Camera> ctnList = (List<Camera>)item;
-                StringBuilder existedChildNames = new StringBuilder("");
                 foreach (Camera cam in ctnList)
                 {
                     if (!ContainsCamera(cam))

@@ -88,7 +88,7 @@ namespace ObleNex.IQPhoenix.Controls
             if (SelectedGroupNode == null)
                 return;
 
-            bool isPastedOK = SelectedGroupNode.PasteItem(clipboard.Content);
+            SelectedGroupNode.PasteItem(clipboard.Content);
                     
             iqmanager.OnAfterTreeNodeSelect(SelectedGroupNode);
             iqmanager.SaveDefaultConfig();
