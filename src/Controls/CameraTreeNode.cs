@@ -432,7 +432,7 @@ namespace ObleNex.IQPhoenix.Controls
                     CameraTreeNodeFamily ctnf = null;
                     if (!Nodes.ContainsKey("Unknown"))
                     {
-                        ctnf = new CameraTreeNodeFamily("Unknown", 0);
+                        ctnf = new CameraTreeNodeFamily("Unknown", (int)CameraTreeView.NodeIcon.Icon_FolderDynamic);
                         ctnf.Name = "Unknown";
                         Nodes.Add(ctnf);
                     }
@@ -485,7 +485,7 @@ namespace ObleNex.IQPhoenix.Controls
                     CameraTreeNodeFamily newNode;
                     if (nextNode == null)
                     {
-                        newNode = new CameraTreeNodeFamily(nextModel, 0, 0);
+                        newNode = new CameraTreeNodeFamily(nextModel, (int)CameraTreeView.NodeIcon.Icon_FolderDynamic, (int)CameraTreeView.NodeIcon.Icon_FolderDynamic);
                         newNode.Name = nextModel;
                         // Inserts before the first child whose display Text sorts after the new
                         // one, or appends when none does.
@@ -643,7 +643,7 @@ namespace ObleNex.IQPhoenix.Controls
                         {
                             // tree.IndexOf(nextNode) is index + 1, so this is the last name in
                             // nextNode, which becomes the new child's Text.
-                            nextCameraGroup = new CameraTreeNodeGroup(ss[tree.IndexOf(nextNode)], 1);
+                            nextCameraGroup = new CameraTreeNodeGroup(ss[tree.IndexOf(nextNode)], (int)CameraTreeView.NodeIcon.IconFolderGroup);
                             Nodes.Add(nextCameraGroup);
                         }
                         nextCameraGroup.PlaceCamera(camera);
@@ -682,7 +682,7 @@ namespace ObleNex.IQPhoenix.Controls
                 baseNodeName = Properties.Resources.NewGroup + "(" + index + ")";
             }
 
-            CameraTreeNodeGroup newGroup = new CameraTreeNodeGroup(baseNodeName, 1);
+            CameraTreeNodeGroup newGroup = new CameraTreeNodeGroup(baseNodeName, (int)CameraTreeView.NodeIcon.IconFolderGroup);
             //key should be null, because the key may contains chars invalid
             newGroup.Name = null;
             // Subgroups reuse the parent's context menu.

@@ -111,20 +111,20 @@ namespace ObleNex.IQPhoenix.Controls
 			// BeginUpdate/EndUpdate keep the tree from repainting while the fixed root folders are
 			// added. The order of Nodes.Add is the on-screen order.
 			this.BeginUpdate();
-			this.treenodeAll = new CameraTreeNode(Resources.FolderAll, 0);
+			this.treenodeAll = new CameraTreeNode(Resources.FolderAll, (int)NodeIcon.Icon_FolderDynamic);
 			// The all-folder hides the problem column.
 			this.treenodeAll.ColumnsToHide.Add("problem");
-			this.treenodeLocal = new CameraTreeNodeLocal(Resources.FolderLocal, 0);
-			this.treenodeGlobal = new CameraTreeNodeGlobal(Resources.FolderGlobal, 0);
-			this.treenodeNew = new CameraTreeNodeNew(Resources.FolderNew, 0);
-			this.treenodeMissing = new CameraTreeNodeMissing(Resources.FolderMissing, 0);
+			this.treenodeLocal = new CameraTreeNodeLocal(Resources.FolderLocal, (int)NodeIcon.Icon_FolderDynamic);
+			this.treenodeGlobal = new CameraTreeNodeGlobal(Resources.FolderGlobal, (int)NodeIcon.Icon_FolderDynamic);
+			this.treenodeNew = new CameraTreeNodeNew(Resources.FolderNew, (int)NodeIcon.Icon_FolderDynamic);
+			this.treenodeMissing = new CameraTreeNodeMissing(Resources.FolderMissing, (int)NodeIcon.Icon_FolderDynamic);
 			// The error folder is created here but shown only through ShowErrorNode.
-			this.treenodeError = new CameraTreeNodeError(Resources.FolderError, 0, this);
-			this.treenodeFamily = new CameraTreeNodeFamily("Families", 0)
+			this.treenodeError = new CameraTreeNodeError(Resources.FolderError, (int)NodeIcon.Icon_FolderDynamic, this);
+			this.treenodeFamily = new CameraTreeNodeFamily("Families", (int)NodeIcon.Icon_FolderDynamic)
 			{
 				Name = "Families"
 			};
-			this.treenodeGroups = new CameraTreeNodeGroup(Resources.FolderGroups, 1)
+			this.treenodeGroups = new CameraTreeNodeGroup(Resources.FolderGroups, (int)NodeIcon.IconFolderGroup)
 			{
 				ContextMenuStrip = this.contextMenuGroup
 			};

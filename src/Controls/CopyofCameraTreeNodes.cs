@@ -221,7 +221,7 @@ namespace ObleNex.IQPhoenix.Controls
                     CopyOfCameraTreeNodeFamily unknownNode = null;
                     if (!Nodes.ContainsKey("Unknown"))
                     {
-                        unknownNode = new CopyOfCameraTreeNodeFamily("Unknown", 0);
+                        unknownNode = new CopyOfCameraTreeNodeFamily("Unknown", (int)CameraTreeView.NodeIcon.Icon_FolderDynamic);
                         unknownNode.Name = "Unknown";
                         Nodes.Add(unknownNode);
                     }
@@ -276,7 +276,7 @@ namespace ObleNex.IQPhoenix.Controls
 
                         if (n == null)
                         {                            
-                            n = new CopyOfCameraTreeNodeFamily(nextName, 0, 0);
+                            n = new CopyOfCameraTreeNodeFamily(nextName, (int)CameraTreeView.NodeIcon.Icon_FolderDynamic, (int)CameraTreeView.NodeIcon.Icon_FolderDynamic);
                             n.Name = nextName;
                             // The new node goes before the first sibling whose display text sorts
                             // after it, ignoring case. If there is none, it is appended, so the
@@ -416,7 +416,7 @@ namespace ObleNex.IQPhoenix.Controls
                             // The new group's index in items is also its depth in groupNames, so
                             // the name is the last part of nextPath. For example, "A\B" is at
                             // index 1, which is "B".
-                            n = new CopyOfCameraTreeNodeGroup(groupNames[items.IndexOf(nextPath)], 1);
+                            n = new CopyOfCameraTreeNodeGroup(groupNames[items.IndexOf(nextPath)], (int)CameraTreeView.NodeIcon.IconFolderGroup);
                             Nodes.Add(n);
                         }
 
@@ -453,7 +453,7 @@ namespace ObleNex.IQPhoenix.Controls
                 groupName = ObleNex.IQPhoenix.Properties.Resources.NewGroup + "(" + count + ")";
             }
 
-            CopyOfCameraTreeNodeGroup node = new CopyOfCameraTreeNodeGroup(groupName, 1);
+            CopyOfCameraTreeNodeGroup node = new CopyOfCameraTreeNodeGroup(groupName, (int)CameraTreeView.NodeIcon.IconFolderGroup);
             // The Name stays empty until the label edit is accepted, so the unconfirmed default
             // text does not count as a taken key in the duplicate checks.
             node.Name = null;

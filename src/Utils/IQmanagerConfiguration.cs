@@ -308,7 +308,7 @@ namespace ObleNex.IQPhoenix.Utils
 						// is assumed to share that first segment.
 						string grptRootName = path.Split("\\".ToCharArray(), StringSplitOptions.RemoveEmptyEntries)[0];
 
-						grpNodeRoot = new CameraTreeNodeGroup(grptRootName, 1);
+						grpNodeRoot = new CameraTreeNodeGroup(grptRootName, (int)CameraTreeView.NodeIcon.IconFolderGroup);
 						foreach (string grpPath in groupPaths)
 						{
 							CreateGroups(grpPath, grpNodeRoot);
@@ -365,7 +365,7 @@ namespace ObleNex.IQPhoenix.Utils
 					{
 						// The index of the child's cumulative path equals the segment index, so
 						// this picks the child's own name.
-						foundTreeNodeGroup = new CameraTreeNodeGroup(groupNames[groupPathHeirarchy.IndexOf(path)], 1);
+						foundTreeNodeGroup = new CameraTreeNodeGroup(groupNames[groupPathHeirarchy.IndexOf(path)], (int)CameraTreeView.NodeIcon.IconFolderGroup);
 						// this eliminates null text error
 						foundTreeNodeGroup.Name = foundTreeNodeGroup.Text;
 						grpNode.Nodes.Add(foundTreeNodeGroup);
